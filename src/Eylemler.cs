@@ -215,7 +215,7 @@ public class Eylemler : MonoBehaviour
     //   SAPLAK
     // =========================================================
     /// <summary>Dev elli saplak: ekrandan süzülüp oyuncuyu fırlatır.</summary>
-    public IEnumerator Saplak(Izleyici kisi, bool super)
+    public IEnumerator Saplak(Izleyici kisi, bool super = false)
     {
         PlayerController o = O;
         if (o == null) yield break;

@@ -2,8 +2,6 @@ using UnityEngine;
 
 namespace ObneRex
 {
-    public enum HareketTuru { Salinim, Donme, GidipGel, Itici, Pres }
-
     /// <summary>Kinematik hareketli nesne: eğik salınan kürek, döner tekerlek, gidip gelen
     /// platform, pres ve itici tek bir bileşenle üretilir.</summary>
     [RequireComponent(typeof(Rigidbody))]

@@ -50,7 +50,7 @@ namespace ObneRex
         static GameObject K(Transform u, Vector3 p, Vector3 o, Color c, float rz = 0, float rx = 0, float ry = 0) { return P(PrimitiveType.Cube, u, p, o, c, rz, rx, ry); }
         static GameObject S(Transform u, Vector3 p, Vector3 o, Color c) { return P(PrimitiveType.Sphere, u, p, o, c); }
         static GameObject C(Transform u, Vector3 p, Vector3 o, Color c, float rz = 0, float rx = 0) { return P(PrimitiveType.Cylinder, u, p, o, c, rz, rx); }
-        static Transform G(Transform u, Vector3 p, string ad = "Eksen") { var t = new GameObject(ad).transform; t.SetParent(u, false); t.localPosition = p; return t; }
+        static Transform G(Transform u, Vector3 p = default, string ad = "Eksen") { var t = new GameObject(ad).transform; t.SetParent(u, false); t.localPosition = p; return t; }
         /// <summary>
         /// Adding fz * 0.9 shifts each board's timing by 0.9 per faz step, so identical scenes on
         /// different boards do not move in unison. fz is only meaningful while Cizim is running.

@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.InputSystem.LowLevel;
+using Xunit;
+
+// The engine stand-in is one world per process, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ObneRex.Tests
+{
+    /// <summary>Starts the game as the host does, in a new world and data folder, and steps frames.</summary>
+    static class Oyun
+    {
+        public static readonly List<string> Log = new List<string>();
+        static readonly Assembly oyun = typeof(GameManager).Assembly;
+
+        static Oyun()
+        {
+            Application.logMessageReceived += (m, iz, t) => Log.Add((t == LogType.Log ? "" : t + ": ") + m);
+        }
+
+        /// <summary>A new program: empty scene, the game's statics as loaded, the given command line.</summary>
+        public static void Sifirla(params string[] args)
+        {
+            Motor.Sifirla();
+            Komut(args);
+            foreach (var t in oyun.GetTypes())
+            {
+                if (t.IsGenericTypeDefinition || t.Namespace != "ObneRex") continue;
+                foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                    if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, null);
+                t.TypeInitializer?.Invoke(null, null);
+            }
+            Log.Clear();
+        }
+
+        /// <summary>A new program with a new data folder and an empty scene.</summary>
+        public static void Bos(params string[] args)
+        {
+            Motor.VeriYolu = Path.Combine(Path.GetTempPath(), "obnerex-test-" + Guid.NewGuid().ToString("N"));
+            Sifirla(args);
+        }
+
+        /// <summary>A new start in a new data folder.</summary>
+        public static void Baslat(params string[] args)
+        {
+            Bos(args);
+            Motor.OyunuBaslat(oyun);
+            Kare();
+        }
+
+        /// <summary>A new start that keeps the data folder, as the next run of the program.</summary>
+        public static void YenidenBaslat(params string[] args)
+        {
+            Sifirla(args);
+            Motor.OyunuBaslat(oyun);
+            Kare();
+        }
+
+        /// <summary>The program's command line as Environment.GetCommandLineArgs gives it.</summary>
+        public static void Komut(params string[] args) =>
+            typeof(Environment).GetField("s_commandLineArgs", BindingFlags.Static | BindingFlags.NonPublic)
+                .SetValue(null, new[] { "ObneRex" }.Concat(args).ToArray());
+
+        public static void Kare(int n = 1)
+        {
+            for (int i = 0; i < n; i++) Motor.Kare();
+        }
+
+        /// <summary>Steps frames for the given seconds of unscaled time.</summary>
+        public static void Sure(float sn) => Kare(Mathf.CeilToInt(sn * 60f));
+
+        /// <summary>Steps frames until the condition holds; false if it never does in time.</summary>
+        public static bool Bekle(Func<bool> kosul, float sn)
+        {
+            for (int i = 0; i < sn * 60f; i++)
+            {
+                if (kosul()) return true;
+                Motor.Kare();
+            }
+            return kosul();
+        }
+
+        /// <summary>The opening panel's ready, then the run's start.</summary>
+        public static void Hazir()
+        {
+            Ayarlar.I.Hazirim();
+            Assert.True(Bekle(() => GameManager.I.Durum == OyunDurumu.Kosuyor, 4f));
+        }
+
+        /// <summary>Presses keys for one frame and lets them go.</summary>
+        public static void Tus(params Key[] tuslar)
+        {
+            InputSystem.QueueStateEvent(Keyboard.current, new KeyboardState(tuslar));
+            Kare();
+            InputSystem.QueueStateEvent(Keyboard.current, new KeyboardState());
+            Kare();
+        }
+
+        public static string Dosya(string ad) => Path.Combine(Application.persistentDataPath, ad);
+    }
+}
