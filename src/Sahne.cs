@@ -17,15 +17,15 @@ namespace ObneRex
             isik.transform.rotation = Quaternion.Euler(50f, -30f, 0f);
 
             // Created in the order their Awake calls need: LevelGenerator subscribes to
-            // GameManager.I, and the player's rig comes before the bomb and the effects.
+            // GameManager.I, and the bomb's label takes the HUD's font.
             Nesne<PlatformInputManager>();
             Nesne<GameManager>();
+            Nesne<HUD>();
             Nesne<PlayerController>("Oyuncu");
             Nesne<BombController>("Bomba");
             Nesne<EventDispatcher>();
             Nesne<Eylemler>();
             Nesne<ResetKiyameti>();
-            Nesne<HUD>();
             Nesne<Baglanti>();
             Nesne<LevelGenerator>();
             Nesne<Stadyum>();

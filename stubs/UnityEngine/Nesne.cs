@@ -16,7 +16,7 @@ namespace UnityEngine
     public class Object
     {
         static int sonKimlik;
-        internal readonly int kimlik = ++sonKimlik;
+        internal int kimlik = ++sonKimlik;
         internal bool yokEdildi;
         string ad = "";
 
@@ -68,7 +68,7 @@ namespace UnityEngine
         }
 
         /// <summary>A clone gets its own identity.</summary>
-        internal virtual void Yenile() { yokEdildi = false; }
+        internal virtual void Yenile() { yokEdildi = false; kimlik = ++sonKimlik; }
         internal Object KopyaNesne() { var k = (Object)MemberwiseClone(); return k; }
 
         public static T FindAnyObjectByType<T>() where T : Object => FindObjectsByType<T>(FindObjectsSortMode.None).FirstOrDefault();

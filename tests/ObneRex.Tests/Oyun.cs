@@ -102,6 +102,13 @@ namespace ObneRex.Tests
             Kare();
         }
 
+        /// <summary>Every text that the UI shows now.</summary>
+        public static string Metinler() =>
+            string.Join("\n", UnityEngine.Object.FindObjectsByType<UnityEngine.UI.Text>(FindObjectsSortMode.None).Select(t => t.text));
+
+        /// <summary>Errors and exceptions that reached the log.</summary>
+        public static string[] Hatalar() => Log.Where(l => l.StartsWith("Error") || l.StartsWith("Exception")).ToArray();
+
         public static string Dosya(string ad) => Path.Combine(Application.persistentDataPath, ad);
     }
 }
