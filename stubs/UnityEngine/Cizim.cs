@@ -449,6 +449,7 @@ namespace UnityEngine
         internal static int duzey;
         public static int vSyncCount { get; set; }
         public static void SetQualityLevel(int d) => duzey = d;
+        public static int GetQualityLevel() => duzey;
     }
 
     public static class Screen
