@@ -20,7 +20,9 @@ namespace ObneRex
             GameObject go = new GameObject("MobilKontroller", typeof(RectTransform));
             RectTransform rt = go.GetComponent<RectTransform>();
             rt.SetParent(guvenliAlan, false); Tam(rt);
-            MobileControls m = go.AddComponent<MobileControls>();
+            // On the safe area, not on the controls' own object: Update hides and shows that
+            // object, and it could not show it again from inside it.
+            MobileControls m = guvenliAlan.gameObject.AddComponent<MobileControls>();
             m.kok = rt; m.Olustur(yazi);
             return m;
         }

@@ -1048,24 +1048,11 @@ namespace UnityEngine
             return r.sira;
         }
 
-        static readonly System.Diagnostics.Stopwatch olcum = new System.Diagnostics.Stopwatch();
-        static int adimSayisi, enCokCarp;
-        static double enUzun;
         static void Adim(float dt)
         {
-            long bas = olcum.ElapsedTicks; olcum.Start();
-            try { Adim0(dt); } finally { olcum.Stop(); adimSayisi++; enCokCarp = Math.Max(enCokCarp, carpisanlar.Count); enUzun = Math.Max(enUzun, (olcum.ElapsedTicks - bas) * 1000.0 / System.Diagnostics.Stopwatch.Frequency); }
-        }
-        internal static double[] bolum = new double[9];
-        static long bolumBas;
-        static void Bolum(int i) { long t = System.Diagnostics.Stopwatch.GetTimestamp(); if (i > 0) bolum[i - 1] += (t - bolumBas) * 1000.0 / System.Diagnostics.Stopwatch.Frequency; bolumBas = t; }
-        static void Adim0(float dt)
-        {
             if (dt <= 0f) return;
-            Bolum(0);
             // 1. Transforms are taken in, then the bodies and their colliders.
             SyncTransforms();
-            Bolum(1);
             simdekiler.Clear();
             foreach (var r in govdeler)
             {
@@ -1088,7 +1075,6 @@ namespace UnityEngine
             foreach (var c in carpisanlar)
                 if (c.aktif && c.govde != null && c.govde.simde) { c.govde.cs.Add(c); c.sekil0 = c.sekil; }
 
-            Bolum(2);
             // 2. Forces and velocities; kinematic bodies go where they were sent.
             float enHizli = 0f;
             foreach (var r in simdekiler)
@@ -1125,7 +1111,6 @@ namespace UnityEngine
             }
             foreach (var r in simdekiler) if (!r.dinamik && r.oynadi) foreach (var c in r.cs) Yerlestir(c);
 
-            Bolum(3);
             // 3. Joints that hold something dynamic, and the groups they join (their bodies do not
             // collide with each other).
             etkinEklemler.Clear();
@@ -1158,7 +1143,6 @@ namespace UnityEngine
                 if (j.connectedBody != null) j.connectedBody.yuvarlanir = false;
             }
 
-            Bolum(4);
             // 4. Candidates for each dynamic collider, from its box grown by the step's motion.
             yeniTemaslar.Clear();
             foreach (var r in simdekiler)
@@ -1182,7 +1166,6 @@ namespace UnityEngine
                 }
             }
 
-            Bolum(5);
             // 5. Substeps: move, then hold the joints and push out of the contacts a few times.
             int adimSayi = Math.Clamp((int)MathF.Ceiling(enHizli * dt / 0.15f), 1, 8);
             int tekrar = etkinEklemler.Count > 0 ? 4 : 2;
@@ -1223,7 +1206,6 @@ namespace UnityEngine
                 foreach (var r in simdekiler) r.zincirde = false;
             }
 
-            Bolum(6);
             // 6. The new poses go to the transforms, parents first.
             simdekiler.Sort((a, b) => a.derinlik != b.derinlik ? a.derinlik.CompareTo(b.derinlik) : a.sira.CompareTo(b.sira));
             foreach (var r in simdekiler)
@@ -1236,7 +1218,6 @@ namespace UnityEngine
             damga++;
             foreach (var r in simdekiler) if (r.oynadi) foreach (var c in r.cs) Guncelle(c);
 
-            Bolum(7);
             // 7. Triggers: pairs with a trigger where at least one side has a body.
             yeniTetikler.Clear();
             foreach (var r in simdekiler)
@@ -1254,7 +1235,6 @@ namespace UnityEngine
                     }
                 }
 
-            Bolum(8);
             // 8. Messages, after the step as in Unity.
             var cikanlar = new List<(Collider, Collider)>();
             foreach (var kv in tetikler)
@@ -1268,7 +1248,6 @@ namespace UnityEngine
             foreach (var (a, b) in cikanlar) Bildir(a, b, "OnTriggerExit", false);
             foreach (var (k, a, b) in tetikListe) Bildir(a, b, yeniTetikler.ContainsKey(k) ? "OnTriggerStay" : "OnTriggerEnter", false);
             foreach (var (k, a, b) in temasListe) Bildir(a, b, yeniTemaslar.ContainsKey(k) ? "OnCollisionStay" : "OnCollisionEnter", true);
-            Bolum(9);
         }
 
         static bool Canli(Collider c) => !c.yokEdildi && c.enabled && c.gameObject.activeInHierarchy;

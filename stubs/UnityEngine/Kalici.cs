@@ -45,10 +45,9 @@ namespace UnityEngine
         public static void Save()
         {
             if (degerler == null) return;
-            try { File.WriteAllText(Yol, JsonSerializer.Serialize(degerler)); }
+            try { File.WriteAllText(yuklenenYol, JsonSerializer.Serialize(degerler)); }
             catch (Exception e) { Console.Error.WriteLine("PlayerPrefs: " + e.Message); }
         }
-        internal static void Unut() => degerler = null;
     }
 
     public static class JsonUtility

@@ -14,31 +14,24 @@ namespace ObneRex.Tests
         [Fact]
         public void Kesif()
         {
-            LevelGenerator.ZorlaModul = 5;
-            try { typeof(LevelGenerator).TypeInitializer.Invoke(null, null); } catch (System.Exception e) { cikti.WriteLine("HATA " + e); }
-            cikti.WriteLine("dene " + LevelGenerator.ZorlaModul);
             var sw = Stopwatch.StartNew();
             Oyun.Baslat();
-            cikti.WriteLine("baslat " + sw.ElapsedMilliseconds + " zorla " + LevelGenerator.ZorlaModul + " " + typeof(LevelGenerator).TypeInitializer);
+            cikti.WriteLine("baslat " + sw.ElapsedMilliseconds);
             sw.Restart();
-            for (int n = 2; n <= 100; n++) GameManager.I.SeviyeBasla(n);
+            Oyun.Hazir();
+            cikti.WriteLine("hazir " + sw.ElapsedMilliseconds);
+            sw.Restart();
+            Oyun.Sure(10);
+            cikti.WriteLine("10 sn " + sw.ElapsedMilliseconds + " seviye " + GameManager.I.Seviye + " " + GameManager.I.Durum + " " + BombController.I.Kalan);
+            sw.Restart();
+            for (int n = 2; n <= 100; n++) { GameManager.I.SeviyeDegistir(1); Oyun.Kare(); }
             cikti.WriteLine("100 " + sw.ElapsedMilliseconds);
             sw.Restart();
             Oyun.Kare(10);
             cikti.WriteLine("10 kare " + sw.ElapsedMilliseconds);
-            var lg = LevelGenerator.I.transform;
-            foreach (Transform t in lg) cikti.WriteLine(t.name + " " + t.localPosition);
-            var ortak = new[] { "Dikme", "Taban", "Direk", "Reklam", "KenarProfil", "Cizgi", "Zemin", "Alt", "PlatformSerit", "ReklamDuvar", "Korkuluk", "AltKorkuluk", "Duvar", "Kemer", "Bitis", "Baslangic", "Kusak", "Capraz" };
-            foreach (int n in new[] { 1, 2, 5, 10, 30, 60, 99, 100 })
-            {
-                GameManager.I.SeviyeBasla(n);
-                var k = lg.Find("Seviye_" + n);
-                for (int i = 0; i < 4; i++)
-                {
-                    var adlar = k.Cast<Transform>().Where(c => !ortak.Contains(c.name) && c.localPosition.z >= 8 + 18 * i && c.localPosition.z < 26 + 18 * i).Select(c => c.name).Distinct();
-                    cikti.WriteLine(n + "/" + i + ": " + string.Join(",", adlar));
-                }
-            }
+            sw.Restart();
+            Oyun.Baslat();
+            cikti.WriteLine("baslat2 " + sw.ElapsedMilliseconds);
             cikti.WriteLine(string.Join("\n", Oyun.Hatalar()));
         }
     }

@@ -100,11 +100,12 @@ namespace ObneRex.Tests
             string[] hediyeler = { "Hand Heart", "Hat and Mustache", "G.O.A.T. Busker", "Friendship Necklace", "Lion", "Rosa", "Hand Heart" };
             for (int i = 0; i < hediyeler.Length; i++)
                 Hediyeler.Hediye(new Izleyici { ad = "izleyici" + i }, hediyeler[i], 0, 1, 1);
+            float t0 = Time.unscaledTime;
             Oyun.Kare();
             var akis = Hud("Akis");
             Assert.Equal(6, akis.childCount);
             Assert.Contains("@izleyici6", akis.GetChild(6 - 1).Find("Yazi").GetComponent<Text>().text);
-            Assert.Contains("ASLAN", akis.GetChild(6 - 3).Find("Yazi").GetComponent<Text>().text);
+            Assert.Contains("LİON", akis.GetChild(6 - 3).Find("Yazi").GetComponent<Text>().text);
 
             // The chaos bar fills by the actions' points (10 + 12 + 10 + 6 + 10 + 10; the unknown gift gives none).
             Assert.Equal(58f, ChaosManager.I.Bar);
@@ -118,8 +119,8 @@ namespace ObneRex.Tests
             Assert.Contains("TERS " + Mathf.CeilToInt(Eylemler.I.TersKalan), etki);
 
             // Feed cards fade out after 9 s and are gone at 9.6 s.
-            Oyun.Sure(9.25f - Time.unscaledTime + Time.unscaledTime % 1f);
-            Assert.True(akis.GetComponentsInChildren<CanvasGroup>().Any(g => g.alpha < 1f && g.alpha > 0f));
+            Oyun.Sure(9.25f - (Time.unscaledTime - t0));
+            Assert.All(akis.GetComponentsInChildren<CanvasGroup>(), g => Assert.InRange(g.alpha, 0.01f, 0.99f));
             Assert.True(Oyun.Bekle(() => akis.childCount == 0, 1f));
 
             // Reset countdown, a shield stops it, a shield outside a countdown is kept in stock.
@@ -142,6 +143,228 @@ namespace ObneRex.Tests
             Oyun.Sure(1f);
             Assert.True(Hud<RectTransform>("KaosBar/Dolgu").sizeDelta.y < 410f * 0.95f);
             Assert.Equal(Hud<Image>("KaosBar/Dolgu").color, Hud<Text>("KaosBar/KaosYazi").color);
+            Assert.Empty(Oyun.Hatalar());
+        }
+
+        [Fact]
+        public void KlavyeGamepadVeFareKosucuyuSurer()
+        {
+            Kos();
+            var pc = PlayerController.I;
+            var kam = ThirdPersonCamera.I;
+            float hiz = GameSettings.Aktif.kosuHizi;
+
+            // Keyboard: W runs forward, Shift sprints, Space jumps, C and Ctrl slide; diagonals are capped at 1.
+            Klavye(Key.W, Key.RightArrow);
+            Oyun.Kare();
+            Assert.Equal(1f, Girdi.Hareket.magnitude, 3);
+            Assert.True(Girdi.Hareket.x > 0.7f && Girdi.Hareket.y > 0.7f);
+            Klavye(Key.UpArrow);
+            float z = Konum.z;
+            Oyun.Sure(0.8f);
+            Assert.Equal(new Vector2(0, 1), Girdi.Hareket);
+            Assert.True(Konum.z > z + 3f, "z " + z + " -> " + Konum.z);
+            Klavye(Key.W, Key.LeftShift);
+            Oyun.Sure(0.5f);
+            Assert.True(Girdi.Depar);
+            Assert.True(pc.Hiz.z > hiz * 1.3f, "hiz " + pc.Hiz);
+            Klavye(Key.W, Key.Space);
+            Oyun.Kare();
+            Assert.True(Girdi.ZiplaBasildi);
+            float y = Konum.y;
+            Oyun.Sure(0.2f);
+            Assert.False(Girdi.ZiplaBasildi);
+            Assert.True(Konum.y > y + 0.5f, "y " + y + " -> " + Konum.y);
+            Assert.True(Oyun.Bekle(() => pc.Yerde, 2f));
+            foreach (var kay in new[] { Key.C, Key.LeftCtrl })
+            {
+                Klavye(Key.W, kay);
+                Oyun.Kare(2);
+                Assert.True(pc.Kayiyor);
+                Assert.True(Oyun.Bekle(() => !pc.Kayiyor, 2f));
+                Klavye(Key.W);
+                Oyun.Kare();
+            }
+            // S runs back.
+            Klavye(Key.S);
+            Oyun.Sure(1f);
+            Assert.True(pc.Hiz.z < -hiz * 0.9f, "hiz " + pc.Hiz);
+            Klavye();
+            Oyun.Sure(0.5f);
+
+            // A gamepad: the left stick runs, the right stick turns the camera, south jumps, east slides, the left trigger sprints.
+            var gp = InputSystem.AddDevice<Gamepad>();
+            InputSystem.QueueStateEvent(gp, new GamepadState { leftStick = new Vector2(0, 1), leftTrigger = 1f });
+            Oyun.Sure(1f);
+            Assert.Equal(new Vector2(0, 1), Girdi.Hareket);
+            Assert.True(Girdi.Depar);
+            Assert.True(pc.Hiz.z > hiz * 1.3f, "hiz " + pc.Hiz);
+            InputSystem.QueueStateEvent(gp, new GamepadState { leftStick = new Vector2(0, 1) }.WithButton(GamepadButton.East));
+            Oyun.Kare();
+            Assert.True(Girdi.KayBasildi);
+            Assert.True(pc.Kayiyor);
+            Assert.True(Oyun.Bekle(() => !pc.Kayiyor, 2f));
+            InputSystem.QueueStateEvent(gp, new GamepadState().WithButton(GamepadButton.South));
+            Oyun.Kare();
+            Assert.True(Girdi.ZiplaBasildi);
+            y = Konum.y;
+            Oyun.Sure(0.2f);
+            Assert.True(Konum.y > y + 0.5f);
+            Assert.True(Oyun.Bekle(() => pc.Yerde, 2f));
+            float yaw = kam.yaw;
+            InputSystem.QueueStateEvent(gp, new GamepadState { rightStick = new Vector2(1, 0) });
+            Oyun.Kare(30);
+            Assert.Equal(3f, Girdi.Bakis.x, 2);
+            Assert.Equal(yaw + 90f, kam.yaw, 1);
+            // Facing +x now, the stick runs the runner that way.
+            InputSystem.QueueStateEvent(gp, new GamepadState { leftStick = new Vector2(0, 1) });
+            float x = Konum.x;
+            Oyun.Sure(0.4f);
+            Assert.True(Konum.x > x + 1f, "x " + x + " -> " + Konum.x);
+            InputSystem.QueueStateEvent(gp, new GamepadState());
+            InputSystem.RemoveDevice(gp);
+            Oyun.Kare();
+
+            // The mouse looks while its right button is held, and always once a click has locked the cursor.
+            yaw = kam.yaw;
+            InputSystem.QueueStateEvent(Mouse.current, new MouseState { delta = new Vector2(-50, 0) }.WithButton(MouseButton.Right));
+            Oyun.Kare();
+            Assert.Equal(-6f, Girdi.Bakis.x, 3);
+            Assert.Equal(yaw - 6f, kam.yaw, 2);
+            InputSystem.QueueStateEvent(Mouse.current, new MouseState { delta = new Vector2(-50, 0) });
+            Oyun.Kare();
+            Assert.Equal(Vector2.zero, Girdi.Bakis);
+            InputSystem.QueueStateEvent(Mouse.current, new MouseState().WithButton(MouseButton.Left));
+            Oyun.Kare();
+            Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+            InputSystem.QueueStateEvent(Mouse.current, new MouseState { delta = new Vector2(0, 25) });
+            Oyun.Kare();
+            Assert.Equal(3f, Girdi.Bakis.y, 3);
+            Assert.Empty(Oyun.Hatalar());
+        }
+
+        [Fact]
+        public void MobilKontrollerKosucuyuSurer()
+        {
+            Kos();
+            var kontroller = Hud("MobilKontroller");
+            Assert.False(kontroller.gameObject.activeSelf);
+            // The menu's setting turns mobile mode on; the touch controls show.
+            Ayarlar.I.Degistir(nameof(GameSettings.mobilKontrol));
+            Assert.True(Girdi.MobilKip);
+            Oyun.Kare();
+            Assert.True(kontroller.gameObject.activeSelf);
+            var pc = PlayerController.I;
+            var kam = ThirdPersonCamera.I;
+            var ekran = new PointerEventData(EventSystem.current);
+            IPointerDownHandler Dugme(string ad) => kontroller.Find("Dugme_" + ad).GetComponent<BasiliDugme>();
+
+            // The joystick: a touch in its area and a drag up runs forward; letting go stops.
+            var joystick = kontroller.Find("JoystickAlani").GetComponent<JoystickAlani>();
+            var taban = joystick.transform.Find("Taban");
+            ekran.position = new Vector2(200, 300);
+            joystick.OnPointerDown(ekran);
+            Assert.True(taban.gameObject.activeSelf);
+            Assert.Equal(Vector2.zero, Girdi.mobilHareket);
+            ekran.position = new Vector2(200, 300 + 500);
+            joystick.OnDrag(ekran);
+            Assert.Equal(new Vector2(0, 1), Girdi.mobilHareket);
+            float z = Konum.z;
+            Oyun.Sure(1f);
+            Assert.Equal(new Vector2(0, 1), Girdi.Hareket);
+            Assert.True(Konum.z > z + 3f, "z " + z + " -> " + Konum.z);
+
+            // DEPAR sprints while held.
+            var depar = Dugme("DEPAR");
+            depar.OnPointerDown(ekran);
+            Oyun.Sure(0.5f);
+            Assert.True(Girdi.Depar);
+            Assert.True(pc.Hiz.z > GameSettings.Aktif.kosuHizi * 1.3f, "hiz " + pc.Hiz);
+            ((IPointerUpHandler)depar).OnPointerUp(ekran);
+            Oyun.Kare();
+            Assert.False(Girdi.Depar);
+
+            // ZIPLA jumps, KAY slides.
+            Dugme("ZIPLA").OnPointerDown(ekran);
+            float y = Konum.y;
+            Oyun.Kare();
+            Assert.True(Girdi.ZiplaBasildi);
+            Oyun.Sure(0.2f);
+            Assert.True(Konum.y > y + 0.5f, "y " + y + " -> " + Konum.y);
+            Assert.True(Oyun.Bekle(() => pc.Yerde, 2f));
+            Oyun.Kare(5);
+            Dugme("KAY").OnPointerDown(ekran);
+            Oyun.Kare();
+            Assert.True(Girdi.KayBasildi);
+            Assert.True(pc.Kayiyor);
+            joystick.OnPointerUp(ekran);
+            Assert.False(taban.gameObject.activeSelf);
+            Oyun.Kare();
+            Assert.Equal(Vector2.zero, Girdi.Hareket);
+
+            // A drag over the look area turns the camera, for that frame only.
+            float yaw = kam.yaw;
+            ekran.delta = new Vector2(100, 0);
+            kontroller.Find("BakisAlani").GetComponent<BakisAlani>().OnDrag(ekran);
+            Oyun.Kare();
+            Assert.Equal(18f, Girdi.Bakis.x, 3);
+            Assert.Equal(yaw + 18f, kam.yaw, 2);
+            Oyun.Kare();
+            Assert.Equal(Vector2.zero, Girdi.Bakis);
+            Assert.Empty(Oyun.Hatalar());
+        }
+
+        static int Say(string ad) => Object.FindObjectsByType<Transform>(FindObjectsSortMode.None).Count(t => t.name == ad);
+
+        [Fact]
+        public void KutlamaKalabalikSeslerVeTakilmaOlcer()
+        {
+            Kos();
+            var pc = PlayerController.I;
+            var havuz = GameObject.Find("SesHavuzu").GetComponents<AudioSource>();
+            var cosku = typeof(Stadyum).GetField("cosku", BindingFlags.NonPublic | BindingFlags.Instance);
+            float Cosku() => (float)cosku.GetValue(Stadyum.I);
+
+            // Fireworks go up by themselves 3 s into the run.
+            Assert.Equal(0, Say("FisekRoket"));
+            Assert.True(Oyun.Bekle(() => Say("FisekRoket") > 0, 3.5f));
+            Assert.True(Oyun.Bekle(() => Say("FisekPatlama") > 0 && Say("FisekIsik") > 0, 1.5f));
+            float sakin = Cosku();
+            Assert.InRange(sakin, 0.05f, 0.3f);
+
+            // Through the checkpoint with the bomb: confetti, four rockets, the crowd's cheer and the level sound.
+            var kapi = Object.FindObjectsByType<FinishGate>(FindObjectsSortMode.None).First(g => g.seviye == 1).transform;
+            pc.Isinla(new Vector3(0, kapi.position.y - 2.5f, kapi.position.z - 3f), Quaternion.identity);
+            Oyun.Sure(0.5f);
+            int roket = Say("FisekRoket");
+            foreach (var s in havuz) s.Stop();
+            Klavye(Key.W);
+            Assert.True(Oyun.Bekle(() => GameManager.I.Seviye == 2, 2f));
+            Klavye();
+            Assert.Equal("CHECKPOINT!", Yazi("Mesaj"));
+            Assert.True(Say("FisekRoket") >= roket + 4);
+            Assert.Equal(2, Say("Konfeti"));
+            Assert.Contains(havuz, s => s.isPlaying);
+            Oyun.Sure(0.4f);
+            Assert.True(Cosku() > 0.9f);
+            // The cheer dies down again.
+            Oyun.Sure(3f);
+            Assert.True(Cosku() < 0.6f);
+
+            // The stall meter: a long frame, and running into a wall.
+            Time.captureDeltaTime = 0.05f;
+            Oyun.Kare();
+            Time.captureDeltaTime = 0f;
+            Assert.Contains(Oyun.Log, l => l.StartsWith("TAKILMA_KARE 50 ms") && l.Contains("seviye=2"));
+            Assert.True(Oyun.Bekle(() => pc.Yerde, 2f));
+            var duvar = GameObject.CreatePrimitive(PrimitiveType.Cube);
+            duvar.name = "Duvar";
+            duvar.transform.position = Konum + new Vector3(0, 1f, 1.2f);
+            duvar.transform.localScale = new Vector3(6f, 2f, 0.5f);
+            Klavye(Key.W);
+            Assert.True(Oyun.Bekle(() => Oyun.Log.Any(l => l.StartsWith("TAKILMA_KOSU")), 2f));
+            Klavye();
+            Assert.Contains(Oyun.Log, l => l.StartsWith("TAKILMA_KOSU") && l.Contains("onunde=Duvar y=0.10 ust=2.") && l.EndsWith("seviye=2"));
             Assert.Empty(Oyun.Hatalar());
         }
 

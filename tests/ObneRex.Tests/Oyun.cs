@@ -18,6 +18,13 @@ namespace ObneRex.Tests
     {
         public static readonly List<string> Log = new List<string>();
         static readonly Assembly oyun = typeof(GameManager).Assembly;
+        // The game's writable statics as their initializers set them, read before any test runs
+        // the game: invoking a type initializer that has already run does not run it again.
+        static readonly Dictionary<FieldInfo, object> ilk = oyun.GetTypes()
+            .Where(t => !t.IsGenericTypeDefinition && t.Namespace == "ObneRex")
+            .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            .Where(f => !f.IsLiteral && !f.IsInitOnly)
+            .ToDictionary(f => f, f => f.GetValue(null));
 
         static Oyun()
         {
@@ -29,13 +36,7 @@ namespace ObneRex.Tests
         {
             Motor.Sifirla();
             Komut(args);
-            foreach (var t in oyun.GetTypes())
-            {
-                if (t.IsGenericTypeDefinition || t.Namespace != "ObneRex") continue;
-                foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                    if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, null);
-                t.TypeInitializer?.Invoke(null, null);
-            }
+            foreach (var kv in ilk) kv.Key.SetValue(null, kv.Value);
             Log.Clear();
         }
 
