@@ -29,7 +29,6 @@ namespace UnityEngine
 
     public class PhysicsMaterial : Object
     {
-        public PhysicsMaterial() { }
         public PhysicsMaterial(string ad) { name = ad; }
         public float bounciness { get; set; }
         public float dynamicFriction { get; set; } = 0.6f;
@@ -895,18 +894,19 @@ namespace UnityEngine
         static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(MathF.Min(a.x, b.x), MathF.Min(a.y, b.y), MathF.Min(a.z, b.z));
         static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(MathF.Max(a.x, b.x), MathF.Max(a.y, b.y), MathF.Max(a.z, b.z));
 
-        /// <summary>Every hit of a ray (yr = 0) or a swept sphere, nearest first.</summary>
-        static List<RaycastHit> Tara(Vector3 o, Vector3 yon, float yr, float mesafe, int maske, QueryTriggerInteraction q, bool hepsi)
+        /// <summary>The nearest hit of a ray (yr = 0) or of a swept sphere; every hit, nearest
+        /// first, when a list is given.</summary>
+        static bool Tara(Vector3 o, Vector3 yon, float yr, float mesafe, int maske, QueryTriggerInteraction q, List<RaycastHit> hepsi, out RaycastHit enYakin)
         {
-            var sonuc = new List<RaycastHit>();
+            enYakin = default;
             float u = yon.magnitude;
-            if (u < 1e-9f || float.IsNaN(mesafe) || mesafe < 0f) return sonuc;
+            if (u < 1e-9f || float.IsNaN(mesafe) || mesafe < 0f) return false;
             var d = yon / u;
             Hazirla();
             float uc = float.IsInfinity(mesafe) ? 1e7f : mesafe;
             var pad = new Vector3(yr, yr, yr);
             Adaylar(Min(o, o + d * uc) - pad, Max(o, o + d * uc) + pad, sorguAday);
-            bool tetik = Tetikli(q);
+            bool tetik = Tetikli(q), var = false;
             foreach (var c in sorguAday)
             {
                 if (!Uyar(c, maske, tetik)) continue;
@@ -927,37 +927,33 @@ namespace UnityEngine
                 }
                 if (!c.gameObject.activeInHierarchy) continue;
                 var h = new RaycastHit { point = p, normal = n, distance = t, collider = c };
-                if (hepsi) sonuc.Add(h);
-                else if (sonuc.Count == 0) sonuc.Add(h);
-                else if (t < sonuc[0].distance) sonuc[0] = h;
+                hepsi?.Add(h);
+                if (!var || t < enYakin.distance) enYakin = h;
+                var = true;
             }
-            if (hepsi) sonuc.Sort((a, b) => a.distance.CompareTo(b.distance));
-            return sonuc;
+            hepsi?.Sort((a, b) => a.distance.CompareTo(b.distance));
+            return var;
         }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity,
             int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Raycast(origin, direction, out _, maxDistance, layerMask, queryTriggerInteraction);
+            => Tara(origin, direction, 0f, maxDistance, layerMask, queryTriggerInteraction, null, out _);
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity,
             int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            var l = Tara(origin, direction, 0f, maxDistance, layerMask, queryTriggerInteraction, false);
-            hitInfo = l.Count > 0 ? l[0] : default;
-            return l.Count > 0;
-        }
+            => Tara(origin, direction, 0f, maxDistance, layerMask, queryTriggerInteraction, null, out hitInfo);
 
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity,
             int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Tara(origin, direction, 0f, maxDistance, layerMask, queryTriggerInteraction, true).ToArray();
+        {
+            var l = new List<RaycastHit>();
+            Tara(origin, direction, 0f, maxDistance, layerMask, queryTriggerInteraction, l, out _);
+            return l.ToArray();
+        }
 
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity,
             int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            var l = Tara(origin, direction, Math.Max(radius, 0f), maxDistance, layerMask, queryTriggerInteraction, false);
-            hitInfo = l.Count > 0 ? l[0] : default;
-            return l.Count > 0;
-        }
+            => Tara(origin, direction, Math.Max(radius, 0f), maxDistance, layerMask, queryTriggerInteraction, null, out hitInfo);
 
         static Collider[] Ortusen(Sekil s, int maske, QueryTriggerInteraction q)
         {
@@ -1246,8 +1242,8 @@ namespace UnityEngine
             var eskiTetik = tetikler; tetikler = yeniTetikler; yeniTetikler = eskiTetik;
             var eskiTemas = temaslar; temaslar = yeniTemaslar; yeniTemaslar = eskiTemas;
             foreach (var (a, b) in cikanlar) Bildir(a, b, "OnTriggerExit", false);
-            foreach (var (k, a, b) in tetikListe) Bildir(a, b, yeniTetikler.ContainsKey(k) ? "OnTriggerStay" : "OnTriggerEnter", false);
-            foreach (var (k, a, b) in temasListe) Bildir(a, b, yeniTemaslar.ContainsKey(k) ? "OnCollisionStay" : "OnCollisionEnter", true);
+            foreach (var (k, a, b) in tetikListe) Bildir(a, b, eskiTetik.ContainsKey(k) ? "OnTriggerStay" : "OnTriggerEnter", false);
+            foreach (var (k, a, b) in temasListe) Bildir(a, b, eskiTemas.ContainsKey(k) ? "OnCollisionStay" : "OnCollisionEnter", true);
         }
 
         static bool Canli(Collider c) => !c.yokEdildi && c.enabled && c.gameObject.activeInHierarchy;

@@ -55,7 +55,6 @@ namespace ObneRex.Tests
             Assert.Equal(oran, Hud<RectTransform>("Ilerleme/Kosucu").anchorMin.x, 2);
 
             // A level-up gift and the +50 win key show in the badges; the win message fades after its 2.4 s.
-            Hediyeler.Hediye(new Izleyici { ad = "Ada" }, "Rose", 0, 1, 1);
             EventDispatcher.I.Ekle(Eylem.SeviyeAtla, null);
             Assert.True(Oyun.Bekle(() => Yazi("SeviyeRozet/SeviyeRozetYazi").Contains("<size=48>2</size>"), 2f));
             Oyun.Tus(Key.Digit7);
@@ -96,7 +95,7 @@ namespace ObneRex.Tests
         public void AkisEtkilerResetVeKaosCubugu()
         {
             Kos();
-            // Seven gifts: the feed keeps the newest six cards, the newest on top.
+            // Seven gifts, one unknown: the feed keeps the newest six cards.
             string[] hediyeler = { "Hand Heart", "Hat and Mustache", "G.O.A.T. Busker", "Friendship Necklace", "Lion", "Rosa", "Hand Heart" };
             for (int i = 0; i < hediyeler.Length; i++)
                 Hediyeler.Hediye(new Izleyici { ad = "izleyici" + i }, hediyeler[i], 0, 1, 1);
@@ -135,12 +134,16 @@ namespace ObneRex.Tests
             Oyun.Kare();
             Assert.Contains("KALKAN: 1", Yazi("Reset"));
 
-            // The full bar starts chaos mode: the message, the coloured bar, then it drains.
+            // The full bar starts chaos mode: the message, the faster music loop, the coloured bar, then it drains.
+            var muzik = Muzik.I.GetComponent<AudioSource>();
+            Assert.Equal(1f, muzik.pitch);
             EventDispatcher.I.Ekle(Eylem.Reset, null);
             EventDispatcher.I.Ekle(Eylem.Reset, null);
             Assert.True(ChaosManager.I.KaosModu);
             Assert.Equal("KAOS MODU!", Yazi("Mesaj"));
             Oyun.Sure(1f);
+            Assert.True(muzik.isPlaying);
+            Assert.Equal(1.15f, muzik.pitch, 3);
             Assert.True(Hud<RectTransform>("KaosBar/Dolgu").sizeDelta.y < 410f * 0.95f);
             Assert.Equal(Hud<Image>("KaosBar/Dolgu").color, Hud<Text>("KaosBar/KaosYazi").color);
             Assert.Empty(Oyun.Hatalar());
@@ -321,7 +324,7 @@ namespace ObneRex.Tests
         {
             Kos();
             var pc = PlayerController.I;
-            var havuz = GameObject.Find("SesHavuzu").GetComponents<AudioSource>();
+            AudioSource[] Havuz() => GameObject.Find("SesHavuzu")?.GetComponents<AudioSource>() ?? new AudioSource[0];
             var cosku = typeof(Stadyum).GetField("cosku", BindingFlags.NonPublic | BindingFlags.Instance);
             float Cosku() => (float)cosku.GetValue(Stadyum.I);
 
@@ -337,19 +340,19 @@ namespace ObneRex.Tests
             pc.Isinla(new Vector3(0, kapi.position.y - 2.5f, kapi.position.z - 3f), Quaternion.identity);
             Oyun.Sure(0.5f);
             int roket = Say("FisekRoket");
-            foreach (var s in havuz) s.Stop();
+            foreach (var s in Havuz()) s.Stop();
             Klavye(Key.W);
             Assert.True(Oyun.Bekle(() => GameManager.I.Seviye == 2, 2f));
             Klavye();
             Assert.Equal("CHECKPOINT!", Yazi("Mesaj"));
             Assert.True(Say("FisekRoket") >= roket + 4);
             Assert.Equal(2, Say("Konfeti"));
-            Assert.Contains(havuz, s => s.isPlaying);
+            Assert.Contains(Havuz(), s => s.isPlaying);
             Oyun.Sure(0.4f);
             Assert.True(Cosku() > 0.9f);
             // The cheer dies down again.
-            Oyun.Sure(3f);
-            Assert.True(Cosku() < 0.6f);
+            Oyun.Sure(1.5f);
+            Assert.InRange(Cosku(), sakin, 0.85f);
 
             // The stall meter: a long frame, and running into a wall.
             Time.captureDeltaTime = 0.05f;

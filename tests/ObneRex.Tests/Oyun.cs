@@ -25,6 +25,12 @@ namespace ObneRex.Tests
             .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
             .Where(f => !f.IsLiteral && !f.IsInitOnly)
             .ToDictionary(f => f, f => f.GetValue(null));
+        // Read-only caches that start empty are emptied again.
+        static readonly object[] bosKoleksiyonlar = oyun.GetTypes()
+            .Where(t => !t.IsGenericTypeDefinition && t.Namespace == "ObneRex")
+            .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            .Where(f => f.IsInitOnly).Select(f => f.GetValue(null))
+            .Where(v => v is System.Collections.ICollection c && c.Count == 0).ToArray();
 
         static Oyun()
         {
@@ -37,6 +43,7 @@ namespace ObneRex.Tests
             Motor.Sifirla();
             Komut(args);
             foreach (var kv in ilk) kv.Key.SetValue(null, kv.Value);
+            foreach (var k in bosKoleksiyonlar) k.GetType().GetMethod("Clear").Invoke(k, null);
             Log.Clear();
         }
 
@@ -63,10 +70,13 @@ namespace ObneRex.Tests
             Kare();
         }
 
-        /// <summary>The program's command line as Environment.GetCommandLineArgs gives it.</summary>
+        /// <summary>
+        /// The program's command line as Environment.GetCommandLineArgs gives it. The relay link
+        /// goes to a closed loopback port unless the test gives its own -sunucu (the first wins).
+        /// </summary>
         public static void Komut(params string[] args) =>
             typeof(Environment).GetField("s_commandLineArgs", BindingFlags.Static | BindingFlags.NonPublic)
-                .SetValue(null, new[] { "ObneRex" }.Concat(args).ToArray());
+                .SetValue(null, new[] { "ObneRex" }.Concat(args).Concat(new[] { "-sunucu", "http://127.0.0.1:9" }).ToArray());
 
         public static void Kare(int n = 1)
         {
