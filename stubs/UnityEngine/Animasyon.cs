@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine's animation (not the engine's code): Animator, HumanBodyBones,
 // AnimationClip and the playables that mix clips. The graph, its clips, times, speeds and weights
-// are stored; nothing plays and no bone is moved (the scripts pose the bones themselves). Real:
+// are stored; nothing plays. An enabled animator holds its bones each frame, after Update and before
+// LateUpdate, in the local pose they had when it first ran (as a clip of that pose would), so a body
+// the physics moved (a ragdoll) comes back under its root; the scripts pose the bones on top. Real:
 // Animator.GetBoneTransform finds the descendant named after the HumanBodyBones member.
 using System.Collections.Generic;
 using UnityEngine.Playables;
@@ -31,7 +33,32 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         Dictionary<HumanBodyBones, Transform> kemikler = new Dictionary<HumanBodyBones, Transform>();
-        internal override void Yenile() { base.Yenile(); kemikler = new Dictionary<HumanBodyBones, Transform>(); }
+        internal override void Yenile() { base.Yenile(); kemikler = new Dictionary<HumanBodyBones, Transform>(); poz = null; }
+
+        static readonly List<Animator> hepsi = new List<Animator>();
+        Transform[] poz;
+        Vector3[] pozKonum;
+        Quaternion[] pozDonus;
+        static Animator() { Motor.AnimasyonAdimi += Tut; Motor.Sifirlandi += hepsi.Clear; }
+        internal override void Bagla(GameObject go) { base.Bagla(go); hepsi.Add(this); }
+        internal override void Kaldir() { base.Kaldir(); hepsi.Remove(this); }
+
+        static void Tut()
+        {
+            foreach (var a in hepsi)
+            {
+                if (a.yokEdildi || !a.isActiveAndEnabled) continue;
+                if (a.poz == null)
+                {
+                    a.poz = a.GetComponentsInChildren<Transform>(true);
+                    a.pozKonum = new Vector3[a.poz.Length];
+                    a.pozDonus = new Quaternion[a.poz.Length];
+                    for (int i = 0; i < a.poz.Length; i++) { a.pozKonum[i] = a.poz[i].localPosition; a.pozDonus[i] = a.poz[i].localRotation; }
+                }
+                for (int i = 0; i < a.poz.Length; i++)
+                    if (a.poz[i] && a.poz[i] != a.transform) { a.poz[i].localPosition = a.pozKonum[i]; a.poz[i].localRotation = a.pozDonus[i]; }
+            }
+        }
 
         public bool applyRootMotion { get; set; }
         public AnimatorCullingMode cullingMode { get; set; }
