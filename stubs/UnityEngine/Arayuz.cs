@@ -52,10 +52,6 @@ namespace UnityEngine
                 Yerlestir();
             }
         }
-        public Rect rect
-        {
-            get { var b = Boyut(); return new Rect(-eksen.x * b.x, -eksen.y * b.y, b.x, b.y); }
-        }
 
         static Vector2 Carp(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
 
@@ -220,7 +216,6 @@ namespace UnityEngine
 
     public struct UIVertex
     {
-        public Vector3 position;
         public Color32 color;
     }
 
@@ -348,7 +343,6 @@ namespace UnityEngine.UI
         {
             readonly List<Action> dinleyiciler = new List<Action>();
             public void AddListener(Action a) => dinleyiciler.Add(a);
-            public void RemoveAllListeners() => dinleyiciler.Clear();
             public void Invoke() { foreach (var a in dinleyiciler.ToArray()) a(); }
         }
         public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
@@ -391,13 +385,9 @@ namespace UnityEngine.UI
     public class VertexHelper
     {
         readonly List<UIVertex> koseler = new List<UIVertex>();
-        readonly List<int> ucgenler = new List<int>();
         public int currentVertCount => koseler.Count;
         public void PopulateUIVertex(ref UIVertex v, int i) => v = koseler[i];
         public void SetUIVertex(UIVertex v, int i) => koseler[i] = v;
-        public void AddVert(UIVertex v) => koseler.Add(v);
-        public void AddTriangle(int a, int b, int c) { ucgenler.Add(a); ucgenler.Add(b); ucgenler.Add(c); }
-        public void Clear() { koseler.Clear(); ucgenler.Clear(); }
     }
 
     public abstract class BaseMeshEffect : UIBehaviour

@@ -60,7 +60,6 @@ namespace UnityEngine
             if (colors == null || colors.Length < pikseller.Length) throw new ArgumentException("SetPixels32 called with invalid number of pixels in the array");
             for (int i = 0; i < pikseller.Length; i++) pikseller[i] = Bicimle(colors[i]);
         }
-        public Color32[] GetPixels32() => (Color32[])pikseller.Clone();
         /// <summary>Nothing to upload to a graphics card.</summary>
         public void Apply(bool updateMipmaps = true) { }
 

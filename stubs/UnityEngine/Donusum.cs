@@ -52,7 +52,6 @@ namespace UnityEngine
             ust.cocuklar.Insert(Mathf.Clamp(i, 0, ust.cocuklar.Count), this);
         }
         public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
         public IEnumerator GetEnumerator() => cocuklar.ToArray().GetEnumerator();
         public bool IsChildOf(Transform t)
         {
@@ -73,7 +72,6 @@ namespace UnityEngine
             return t;
         }
 
-        public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool dunyadaKal)
         {
             if (p == this || (p != null && p.IsChildOf(this))) return;
@@ -96,14 +94,12 @@ namespace UnityEngine
         static float Bol(float a, float b) => Mathf.Abs(b) < 1e-8f ? a : a / b;
 
         public void SetPositionAndRotation(Vector3 k, Quaternion d) { position = k; rotation = d; }
-        public void SetLocalPositionAndRotation(Vector3 k, Quaternion d) { localPosition = k; localRotation = d; }
 
         public Vector3 TransformPoint(Vector3 p)
         {
             var y = yerelKonum + yerelDonus * Vector3.Scale(yerelOlcek, p);
             return ust == null ? y : ust.TransformPoint(y);
         }
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             var u = ust == null ? p : ust.InverseTransformPoint(p);
@@ -112,11 +108,7 @@ namespace UnityEngine
         }
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
         public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public Vector3 TransformVector(Vector3 v) => rotation * Vector3.Scale(lossyScale, v);
 
-        public void Translate(Vector3 d) => Translate(d, Space.Self);
-        public void Translate(Vector3 d, Space uzay) => position += uzay == Space.Self ? TransformDirection(d) : d;
-        public void Rotate(Vector3 euler) => Rotate(euler, Space.Self);
         public void Rotate(Vector3 euler, Space uzay)
         {
             var q = Quaternion.Euler(euler);
@@ -124,20 +116,6 @@ namespace UnityEngine
             else rotation = q * rotation;
         }
         public void Rotate(float x, float y, float z, Space uzay = Space.Self) => Rotate(new Vector3(x, y, z), uzay);
-        public void Rotate(Vector3 eksen, float aci, Space uzay = Space.Self)
-        {
-            var q = Quaternion.AngleAxis(aci, eksen);
-            if (uzay == Space.Self) localRotation = localRotation * q;
-            else rotation = q * rotation;
-        }
-        public void RotateAround(Vector3 nokta, Vector3 eksen, float aci)
-        {
-            var q = Quaternion.AngleAxis(aci, eksen);
-            position = nokta + q * (position - nokta);
-            rotation = q * rotation;
-        }
-        public void LookAt(Transform hedef) => LookAt(hedef.position, Vector3.up);
-        public void LookAt(Transform hedef, Vector3 yukari) => LookAt(hedef.position, yukari);
         public void LookAt(Vector3 hedef) => LookAt(hedef, Vector3.up);
         public void LookAt(Vector3 hedef, Vector3 yukari)
         {

@@ -123,14 +123,10 @@ namespace UnityEngine
     /// <summary>Taken as a thin box of its mesh's bounds (a plane or quad is all it meets).</summary>
     public class MeshCollider : Collider
     {
-        Mesh ag;
-        bool disbukey;
-        public Mesh sharedMesh { get => ag; set { ag = value; Degisti(); } }
-        public bool convex { get => disbukey; set { disbukey = value; Degisti(); } }
         internal override Sekil Olustur(Dugum d)
         {
-            var m = ag;
-            if (m == null) { var f = GetComponent<MeshFilter>(); if (f != null) m = f.sharedMesh; }
+            var f = GetComponent<MeshFilter>();
+            var m = f != null ? f.sharedMesh : null;
             return m != null ? Sekil.Kutu(d, m.bounds.center, m.bounds.size) : Sekil.Kutu(d, Vector3.zero, new Vector3(1f, 0f, 1f));
         }
     }

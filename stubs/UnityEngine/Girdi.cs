@@ -227,26 +227,23 @@ namespace UnityEngine.InputSystem.Controls
     {
         internal float deger;
         internal AxisControl() { }
-        public float ReadValue() => deger;
     }
 
     public class ButtonControl : AxisControl
     {
-        int basildi, birakildi;     // the input updates that last pressed and released it
+        int basildi;     // the input update that last pressed it
 
         internal ButtonControl() { }
         public bool isPressed => deger >= 0.5f;
         public bool wasPressedThisFrame => basildi == InputSystem.guncelleme;
-        public bool wasReleasedThisFrame => birakildi == InputSystem.guncelleme;
 
         internal void Yaz(float v)
         {
             bool once = isPressed;
             deger = v;
             if (!once && isPressed) basildi = InputSystem.guncelleme;
-            else if (once && !isPressed) birakildi = InputSystem.guncelleme;
         }
-        internal void Bosalt() { deger = 0f; basildi = birakildi = 0; }
+        internal void Bosalt() { deger = 0f; basildi = 0; }
     }
 
     public class KeyControl : ButtonControl

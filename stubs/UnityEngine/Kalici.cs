@@ -34,14 +34,9 @@ namespace UnityEngine
 
         static void Koy(string k, object v) { D[k] = JsonSerializer.SerializeToElement(v); Save(); }
         public static void SetInt(string k, int v) => Koy(k, v);
-        public static void SetFloat(string k, float v) => Koy(k, v);
         public static void SetString(string k, string v) => Koy(k, v);
         public static int GetInt(string k, int v = 0) => D.TryGetValue(k, out var e) && e.ValueKind == JsonValueKind.Number ? e.GetInt32() : v;
-        public static float GetFloat(string k, float v = 0) => D.TryGetValue(k, out var e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : v;
         public static string GetString(string k, string v = "") => D.TryGetValue(k, out var e) && e.ValueKind == JsonValueKind.String ? e.GetString() : v;
-        public static bool HasKey(string k) => D.ContainsKey(k);
-        public static void DeleteKey(string k) { D.Remove(k); Save(); }
-        public static void DeleteAll() { D.Clear(); Save(); }
         public static void Save()
         {
             if (degerler == null) return;
@@ -54,7 +49,6 @@ namespace UnityEngine
     {
         static readonly JsonSerializerOptions ayar = new JsonSerializerOptions { IncludeFields = true, IgnoreReadOnlyProperties = true };
         static readonly JsonSerializerOptions guzel = new JsonSerializerOptions { IncludeFields = true, IgnoreReadOnlyProperties = true, WriteIndented = true };
-        public static string ToJson(object o) => ToJson(o, false);
         public static string ToJson(object o, bool guzelYaz) => o == null ? "" : JsonSerializer.Serialize(o, o.GetType(), guzelYaz ? guzel : ayar);
         public static T FromJson<T>(string json) => string.IsNullOrWhiteSpace(json) ? default : JsonSerializer.Deserialize<T>(json, ayar);
     }
@@ -75,7 +69,6 @@ namespace UnityEngine
         }
 
         public static T Load<T>(string yol) where T : Object => LoadAll<T>(yol).FirstOrDefault();
-        public static Object Load(string yol, Type tur) => (Object)typeof(Resources).GetMethod(nameof(Load), new[] { typeof(string) }).MakeGenericMethod(tur).Invoke(null, new object[] { yol });
 
         public static T[] LoadAll<T>(string yol) where T : Object
         {
@@ -126,6 +119,5 @@ namespace UnityEngine
             o.name = Path.GetFileNameWithoutExtension(ad);
             return o;
         }
-        public static void UnloadUnusedAssets() { }
     }
 }

@@ -5,13 +5,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
     public enum FindObjectsSortMode { None, InstanceID }
-    public enum FindObjectsInactive { Exclude, Include }
-    public enum HideFlags { None = 0, HideAndDontSave = 61, DontSave = 52 }
 
     public class Object
     {
@@ -21,7 +18,6 @@ namespace UnityEngine
         string ad = "";
 
         public virtual string name { get => ad; set => ad = value ?? ""; }
-        public HideFlags hideFlags { get; set; }
         public int GetInstanceID() => kimlik;
         public override string ToString() => name + " (" + GetType().FullName + ")";
         public override int GetHashCode() => kimlik;
@@ -49,7 +45,6 @@ namespace UnityEngine
         }
         public static void DontDestroyOnLoad(Object o) { }
 
-        public static T Instantiate<T>(T asil) where T : Object => Instantiate(asil, null, false);
         public static T Instantiate<T>(T asil, Transform ust) where T : Object => Instantiate(asil, ust, false);
         public static T Instantiate<T>(T asil, Transform ust, bool dunyadaKal) where T : Object
         {
@@ -59,20 +54,12 @@ namespace UnityEngine
             k.Yenile();
             return k;
         }
-        public static T Instantiate<T>(T asil, Vector3 konum, Quaternion donus) where T : Object
-        {
-            var k = Instantiate(asil, null, false);
-            var t = k is GameObject g ? g.transform : (k as Component)?.transform;
-            if (t != null) t.SetPositionAndRotation(konum, donus);
-            return k;
-        }
 
         /// <summary>A clone gets its own identity.</summary>
         internal virtual void Yenile() { yokEdildi = false; kimlik = ++sonKimlik; }
         internal Object KopyaNesne() { var k = (Object)MemberwiseClone(); return k; }
 
         public static T FindAnyObjectByType<T>() where T : Object => FindObjectsByType<T>(FindObjectsSortMode.None).FirstOrDefault();
-        public static T FindFirstObjectByType<T>() where T : Object => FindObjectsByType<T>(FindObjectsSortMode.InstanceID).FirstOrDefault();
         public static T[] FindObjectsByType<T>(FindObjectsSortMode sira) where T : Object
         {
             var l = new List<T>();
@@ -112,10 +99,8 @@ namespace UnityEngine
         }
 
         public Transform transform => (Transform)bilesenler[0];
-        public GameObject gameObject => this;
         public bool activeSelf => aktif;
         public bool activeInHierarchy => aktif && !yokEdildi && !varlik && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool deger)
         {
@@ -144,18 +129,12 @@ namespace UnityEngine
             foreach (var go in Motor.Sahne) if (go.name == ad && go.activeInHierarchy) return go;
             return null;
         }
-        public static GameObject FindWithTag(string t) => FindGameObjectWithTag(t);
-        public static GameObject FindGameObjectWithTag(string t)
-        {
-            foreach (var go in Motor.Sahne) if (go.tag == t && go.activeInHierarchy) return go;
-            return null;
-        }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type tur)
         {
             foreach (RequireComponent r in tur.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var g in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
+                foreach (var g in new[] { r.m_Type0, r.m_Type1 })
                     if (g != null && GetComponent(g) == null) AddComponent(g);
             var c = (Component)Activator.CreateInstance(tur, true);
             c.Bagla(this);
@@ -170,7 +149,6 @@ namespace UnityEngine
             foreach (var c in bilesenler) if (!c.yokEdildi && tur.IsInstanceOfType(c)) return c;
             return null;
         }
-        public bool TryGetComponent<T>(out T c) { c = GetComponent<T>(); return c != null; }
         public T[] GetComponents<T>() => bilesenler.Where(c => !c.yokEdildi).OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool pasifDahil = false) => GetComponentsInChildren<T>(pasifDahil).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool pasifDahil = false)
@@ -194,12 +172,6 @@ namespace UnityEngine
                 if (c != null) return c;
             }
             return default;
-        }
-        public T[] GetComponentsInParent<T>(bool pasifDahil = false)
-        {
-            var l = new List<T>();
-            for (var t = transform; t != null; t = t.parent) l.AddRange(t.gameObject.GetComponents<T>());
-            return l.ToArray();
         }
 
         /// <summary>Copies a hierarchy with its components; the copy wakes in the scene.</summary>
@@ -251,17 +223,13 @@ namespace UnityEngine
         public GameObject gameObject => sahip;
         public Transform transform => sahip.transform;
         public override string name { get => sahip.name; set => sahip.name = value; }
-        public string tag { get => sahip.tag; set => sahip.tag = value; }
         public bool CompareTag(string t) => sahip.tag == t;
 
         public T GetComponent<T>() => sahip.GetComponent<T>();
-        public Component GetComponent(Type tur) => sahip.GetComponent(tur);
-        public bool TryGetComponent<T>(out T c) => sahip.TryGetComponent(out c);
         public T[] GetComponents<T>() => sahip.GetComponents<T>();
         public T GetComponentInChildren<T>(bool pasifDahil = false) => sahip.GetComponentInChildren<T>(pasifDahil);
         public T[] GetComponentsInChildren<T>(bool pasifDahil = false) => sahip.GetComponentsInChildren<T>(pasifDahil);
         public T GetComponentInParent<T>(bool pasifDahil = false) => sahip.GetComponentInParent<T>(pasifDahil);
-        public T[] GetComponentsInParent<T>(bool pasifDahil = false) => sahip.GetComponentsInParent<T>(pasifDahil);
 
         /// <summary>Removed from its object: OnDisable and OnDestroy for a script.</summary>
         internal virtual void Kaldir()
@@ -335,19 +303,12 @@ namespace UnityEngine
             return c;
         }
         public void StopCoroutine(Coroutine c) { if (c != null) c.Durdur(); }
-        public void StopCoroutine(IEnumerator r) { foreach (var c in coroutineler.ToArray()) if (c.Kok == r) c.Durdur(); }
-        public void StopAllCoroutines() => CoroutineleriDurdur(false);
         internal void CoroutineleriDurdur(bool nesneKapandi)
         {
             // Disabling the script alone keeps its coroutines; deactivating its object stops them.
             if (nesneKapandi && gameObject.activeInHierarchy) return;
             foreach (var c in coroutineler.ToArray()) c.Durdur();
         }
-
-        public void Invoke(string ad, float sure) => Motor.Ertele(this, ad, sure);
-        public void CancelInvoke() => Motor.ErteleIptal(this, null);
-        public void CancelInvoke(string ad) => Motor.ErteleIptal(this, ad);
-        public static void print(object o) => Debug.Log(o);
 
         internal void Bitir()
         {
@@ -361,10 +322,9 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0, m_Type1;
         public RequireComponent(Type t) { m_Type0 = t; }
         public RequireComponent(Type t, Type t1) { m_Type0 = t; m_Type1 = t1; }
-        public RequireComponent(Type t, Type t1, Type t2) { m_Type0 = t; m_Type1 = t1; m_Type2 = t2; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -374,16 +334,10 @@ namespace UnityEngine
         public DefaultExecutionOrder(int sira) { order = sira; }
     }
 
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteAlways : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string t) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string t) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float a, float b) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class MinAttribute : Attribute { public MinAttribute(float a) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int a, int b) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float h) { } }
 
     public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad, AfterAssembliesLoaded, BeforeSplashScreen, SubsystemRegistration }
 
