@@ -509,6 +509,7 @@ namespace ObneRex
             var lg = LevelGenerator.I;
             string log = Path.Combine(klasor, "yol.txt");
             System.Action<string> yaz = m => File.AppendAllText(log, m + " | seviye=" + gm.Seviye + " durum=" + gm.Durum + " kalan=" + BombController.I.Kalan.ToString("0.0") + " z=" + p.transform.position.z.ToString("0.0") + " kurulu=" + lg.transform.childCount + System.Environment.NewLine);
+            GameSettings.Aktif.demoIzleyici = false;   // demo gifts would knock the bomb out at the gates
             yield return new WaitForSecondsRealtime(1.5f);
             Ayarlar.I.Hazirim();
             yield return new WaitForSeconds(2.5f);

@@ -9,8 +9,7 @@ namespace ObneRex.Tests
 {
     /// <summary>
     /// One run of the built host (copied next to the tests) as a user starts it, in its own data
-    /// folder whose settings file holds ayarlar when given; the relay link points at a closed
-    /// loopback port.
+    /// folder; the relay link points at a closed loopback port.
     /// </summary>
     public sealed class Calisma
     {
@@ -19,16 +18,11 @@ namespace ObneRex.Tests
         readonly string kip;
         public readonly string Klasor, Veri;
 
-        public Calisma(string kok, string ayarlar, string kip, params string[] ek)
+        public Calisma(string kok, string kip, params string[] ek)
         {
             this.kip = kip;
             Klasor = Path.Combine(kok, kip.TrimStart('-'));
             Veri = Path.Combine(kok, kip.TrimStart('-') + "-veri");
-            if (ayarlar != null)
-            {
-                Directory.CreateDirectory(Path.Combine(Veri, "ObneRex"));
-                File.WriteAllText(Path.Combine(Veri, "ObneRex", "ayarlar.json"), ayarlar);
-            }
             var bilgi = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
             {
                 RedirectStandardOutput = true,
@@ -77,12 +71,10 @@ namespace ObneRex.Tests
 
         public Kipler()
         {
-            Pilot = new Calisma(kok, null, "-pilot", "6");
-            // The demo audience is off, as in the settings menu: its gifts would knock the runner
-            // down at the gates.
-            Yol = new Calisma(kok, "{\"demoIzleyici\": false}", "-yolkare", "-screen-width", "540", "-screen-height", "960");
-            Hediye = new Calisma(kok, null, "-hediyekare");
-            Reklam = new Calisma(kok, null, "-reklamkare");
+            Pilot = new Calisma(kok, "-pilot", "6");
+            Yol = new Calisma(kok, "-yolkare", "-screen-width", "540", "-screen-height", "960");
+            Hediye = new Calisma(kok, "-hediyekare");
+            Reklam = new Calisma(kok, "-reklamkare");
         }
 
         public void Dispose()
