@@ -17,14 +17,6 @@ namespace ObneRex.Tests
         static Eylemler Ey => Eylemler.I;
         static BombController Bomba => BombController.I;
 
-        /// <summary>The game started and running, without the demo audience's random gifts.</summary>
-        static void Basla()
-        {
-            Oyun.Baslat();
-            GameSettings.Aktif.demoIzleyici = false;
-            Oyun.Hazir();
-        }
-
         /// <summary>Every knock the runner takes: the hit, the knock-down time and the unscaled time.</summary>
         static List<(Vector3 darbe, float baygin, float t)> Darbeler()
         {
@@ -112,7 +104,7 @@ namespace ObneRex.Tests
         [Fact]
         public void HediyeTablodanVeTaslaktanEylemOlurBilinmeyenYalnizKart()
         {
-            Basla();
+            Oyun.DemosuzBaslat();
             var darbeler = Darbeler();
 
             // The local table: a rose slaps, the busker ices the track whatever its spelling.
@@ -161,7 +153,7 @@ namespace ObneRex.Tests
         [Fact]
         public void SaplakVeSuperTokatFirlatirSiradakiBekler()
         {
-            Basla();
+            Oyun.DemosuzBaslat();
             var darbeler = Darbeler();
             Sira.Ekle(Eylem.SuperTokat, Elif);
             Sira.Ekle(Eylem.Saplak, Elif);
@@ -196,7 +188,7 @@ namespace ObneRex.Tests
         [Fact]
         public void SeviyeSureVeWinEylemleri()
         {
-            Basla();
+            Oyun.DemosuzBaslat();
             Oyun.Sure(3f);
             // Level up and down keep the bomb's remaining time, one per 0.8 s cooldown.
             float kalan = Bomba.Kalan;
@@ -252,7 +244,7 @@ namespace ObneRex.Tests
         [Fact]
         public void ResetGeriSayimiKalkanlaDururSonundaSeviyeBir()
         {
-            Basla();
+            Oyun.DemosuzBaslat();
             Bomba.SureEkle(200f);
             GameManager.I.SeviyeDegistir(4);
             var r = ResetKiyameti.I;
@@ -300,7 +292,7 @@ namespace ObneRex.Tests
         [Fact]
         public void KaosCarkiZamaniDurdururDilimininEtkisiniUygular()
         {
-            Basla();
+            Oyun.DemosuzBaslat();
             GameManager.I.SeviyeDegistir(4);
             int win = GameManager.I.Win;
             Sira.Ekle(Eylem.Cark, Elif);
@@ -339,7 +331,7 @@ namespace ObneRex.Tests
         [Fact]
         public void SureliEtkilerTrolVeMuzYagmuru()
         {
-            Basla();
+            Oyun.DemosuzBaslat();
             Bomba.SureEkle(200f);
             var darbeler = Darbeler();
             var o = PlayerController.I;
@@ -403,7 +395,7 @@ namespace ObneRex.Tests
         [Fact]
         public void KaosModuEylemlerleDolarSaplakBirBucukKat()
         {
-            Basla();
+            Oyun.DemosuzBaslat();
             var darbeler = Darbeler();
             var k = ChaosManager.I;
             Sira.Ekle(Eylem.Saplak, Elif);

@@ -11,14 +11,6 @@ namespace ObneRex.Tests
         static PlayerController P => PlayerController.I;
         static BombController Bomba => BombController.I;
 
-        /// <summary>A new game after ready, without the demo audience's gifts.</summary>
-        static void Basla()
-        {
-            Oyun.Baslat();
-            GameSettings.Aktif.demoIzleyici = false;
-            Oyun.Hazir();
-        }
-
         /// <summary>Forced input towards a world direction, turned camera-relative as the pilot does.</summary>
         static void Yuru(Vector3 yon)
         {
@@ -37,7 +29,7 @@ namespace ObneRex.Tests
         [Fact]
         public void ZemindeDururKosarZiplarKayarTrambolinVeMuzEtkiler()
         {
-            Basla();
+            Oyun.DemosuzBaslat();
             var inp = PlatformInputManager.I;
             Assert.True(P.Yerde);
             Assert.Equal(0f, P.transform.position.y, 2);
@@ -89,7 +81,7 @@ namespace ObneRex.Tests
         [Fact]
         public void BitisKapisiBombaylaSeviyeAtlatirBombasizUyarir()
         {
-            Basla();
+            Oyun.DemosuzBaslat();
             var kapi = Object.FindObjectsByType<FinishGate>(FindObjectsSortMode.None).First(k => k.seviye == 1).transform.position;
 
             Bomba.ElindenDusur(Vector3.up);
@@ -109,7 +101,7 @@ namespace ObneRex.Tests
         [Fact]
         public void KenardanDusenBastanBaslar()
         {
-            Basla();
+            Oyun.DemosuzBaslat();
             // Off the track he lands on the stadium's grass; past the grass's edge there is nothing.
             P.Isinla(new Vector3(27f, -2.9f, 10f), Quaternion.identity);
             Oyun.Sure(0.3f);
@@ -129,7 +121,7 @@ namespace ObneRex.Tests
         [Fact]
         public void EngelYereSererKalkarYineVurulur()
         {
-            Basla();
+            Oyun.DemosuzBaslat();
             GameManager.I.SeviyeBasla(6);
             // The sweeper's arm turns over the whole width; he waits beside its hub.
             var gobek = Seviyede<Engel>(6).First(e => e.name == "Kol").transform.parent.position;
@@ -153,7 +145,7 @@ namespace ObneRex.Tests
         [Fact]
         public void SaplakBombayiDusururYurureAlinir()
         {
-            Basla();
+            Oyun.DemosuzBaslat();
             Oyun.Tus(Key.Digit1);
             Assert.True(Oyun.Bekle(() => P.Baygin, 2f));
             Assert.False(Bomba.Elde);
@@ -170,7 +162,7 @@ namespace ObneRex.Tests
         [Fact]
         public void BaslangicNoktasinTabanindaZeminVar()
         {
-            Basla();
+            Oyun.DemosuzBaslat();
             foreach (int n in new[] { 1, 50, 100 })
             {
                 GameManager.I.SeviyeBasla(n);

@@ -104,6 +104,14 @@ namespace ObneRex.Tests
             Assert.True(Bekle(() => GameManager.I.Durum == OyunDurumu.Kosuyor, 4f));
         }
 
+        /// <summary>A new game after ready, without the demo audience's random gifts.</summary>
+        public static void DemosuzBaslat()
+        {
+            Baslat();
+            GameSettings.Aktif.demoIzleyici = false;
+            Hazir();
+        }
+
         /// <summary>Presses keys for one frame and lets them go.</summary>
         public static void Tus(params Key[] tuslar)
         {
