@@ -677,7 +677,7 @@ namespace ObneRex
 
                 Malzeme.Sekil(PrimitiveType.Cylinder, "Kol", mil.transform, new Vector3(0, -3.3f, 0), new Vector3(0.2f, 3.3f, 0.2f), m, false);
                 var kafa = Malzeme.Sekil(PrimitiveType.Cylinder, "CekicKafa", mil.transform, new Vector3(0, -6.6f, 0),
-                    new Vector3(1.6f, 1.3f, 1.6f), k);
+                    new Vector3(1.6f, 1.3f, 1.6f), k, true);
                 // Turns the cylinder so the head lies along x.
                 kafa.transform.localRotation = Quaternion.Euler(0, 0, 90f);
                 for (int s = -1; s <= 1; s += 2)
@@ -1271,7 +1271,7 @@ namespace ObneRex
                 // The pivot is at 10.8 and the ball centre 9.2 below it (1.6). With radius 1.3 the
                 // ball's bottom is 0.3 above the floor.
                 var topG = Malzeme.Sekil(PrimitiveType.Sphere, "YikimTopu", mil.transform, new Vector3(0, -9.2f, 0),
-                    Vector3.one * 2.6f, top);
+                    Vector3.one * 2.6f, top, true);
                 Malzeme.Sekil(PrimitiveType.Cylinder, "Serit", topG.transform, Vector3.zero,
                     new Vector3(1.02f, 0.06f, 1.02f), SariBoya, false);
                 Malzeme.Sekil(PrimitiveType.Cylinder, "Kulak", mil.transform, new Vector3(0, -7.85f, 0),
@@ -1362,7 +1362,7 @@ namespace ObneRex
                     Malzeme.Sekil(PrimitiveType.Cylinder, "Zincir", d.transform, new Vector3(0, -1.3f, 0),
                         new Vector3(0.05f, 1.3f, 0.05f), m, false);
                     var t = Malzeme.Sekil(PrimitiveType.Capsule, "Torba", d.transform, new Vector3(0, -3.6f, 0),
-                        new Vector3(0.95f, 1.15f, 0.95f), (j + i) % 2 == 0 ? kirmizi : tahta);
+                        new Vector3(0.95f, 1.15f, 0.95f), (j + i) % 2 == 0 ? kirmizi : tahta, true);
                     Malzeme.Sekil(PrimitiveType.Cylinder, "TorbaBant", t.transform, new Vector3(0, 0.55f, 0),
                         new Vector3(1.02f, 0.05f, 1.02f), SariBoya, false);
                     var e = t.AddComponent<Engel>();

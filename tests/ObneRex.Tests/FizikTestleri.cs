@@ -143,6 +143,21 @@ namespace ObneRex.Tests
         }
 
         [Fact]
+        public void SallananCekicGulleVeTorbaVurur()
+        {
+            Oyun.DemosuzBaslat();
+            GameManager.I.SeviyeBasla(37);
+            foreach (string ad in new[] { "CekicKafa", "YikimTopu", "Torba" })
+            {
+                // He stands under the pivot, where the swing passes lowest.
+                var mil = Seviyede<Engel>(37).First(e => e.name == ad).transform.parent.position;
+                P.Isinla(new Vector3(mil.x, 0.05f, mil.z), Quaternion.identity);
+                Assert.True(Oyun.Bekle(() => P.Baygin, 5f), ad);
+                Assert.True(Oyun.Bekle(() => !P.Baygin, 6f), ad);
+            }
+        }
+
+        [Fact]
         public void SaplakBombayiDusururYurureAlinir()
         {
             Oyun.DemosuzBaslat();

@@ -21,6 +21,13 @@ namespace ObneRex.Tests
             Oyun.Hazir();
         }
 
+        /// <summary>The obstacles that hit are taken off the track, so only the input moves him.</summary>
+        static void EngelleriKaldir()
+        {
+            foreach (var e in Object.FindObjectsByType<Engel>(FindObjectsSortMode.None)) Object.Destroy(e.gameObject);
+            Oyun.Kare();
+        }
+
         static Transform Hud(string yol) => HUD.I.transform.Find("GuvenliAlan/" + yol);
         static T Hud<T>(string yol) where T : Component => Hud(yol).GetComponent<T>();
         static string Yazi(string yol) => Hud<Text>(yol).text;
@@ -153,6 +160,7 @@ namespace ObneRex.Tests
         public void KlavyeGamepadVeFareKosucuyuSurer()
         {
             Kos();
+            EngelleriKaldir();
             var pc = PlayerController.I;
             var kam = ThirdPersonCamera.I;
             float hiz = GameSettings.Aktif.kosuHizi;
@@ -250,6 +258,7 @@ namespace ObneRex.Tests
         public void MobilKontrollerKosucuyuSurer()
         {
             Kos();
+            EngelleriKaldir();
             var kontroller = Hud("MobilKontroller");
             Assert.False(kontroller.gameObject.activeSelf);
             // The menu's setting turns mobile mode on; the touch controls show.

@@ -102,8 +102,10 @@ namespace ObneRex.Tests
         {
             string klasor = kipler.Pilot.Bitis(120);
             var satir = File.ReadAllLines(Path.Combine(klasor, "pilot.txt"));
-            Assert.StartsWith("t=", satir[0]);
-            Assert.StartsWith("OZET sure=6 seviye=1 baygin=0 ", satir[^1]);
+            // Level 1's swinging obstacles knock him down twice on the way.
+            Assert.Equal(new[] { "baygin z=12 seviye=1", "baygin z=24 seviye=1" }, satir.Where(s => s.StartsWith("baygin")));
+            Assert.Contains(satir, s => s.StartsWith("t="));
+            Assert.StartsWith("OZET sure=6 seviye=1 baygin=2 ", satir[^1]);
             // An automatic session never writes over the saved settings.
             Assert.False(File.Exists(Path.Combine(kipler.Pilot.Veri, "ObneRex", "ayarlar.json")));
         }
