@@ -48,22 +48,22 @@ namespace ObneRex.Tests
             {
                 Oyun.Baslat("-sunucu", "http://127.0.0.1:" + port, "-kod", "ks aaaa bbbb");
                 Assert.Equal("KS-AAAA-BBBB", Baglanti.I.Kod);
-                Assert.True(Oyun.Bekle(() => HudYazi("Durum") == "Oyun kodu geçerli değil", 10f));
+                Assert.True(Oyun.AgBekle(() => HudYazi("Durum") == "Oyun kodu geçerli değil", 10f));
                 Assert.False(Baglanti.I.Bagli);
                 Assert.False(Baglanti.I.Deneme);
                 Assert.Equal(new Color(1, .3f, .3f), Nokta);
-                Assert.True(Oyun.Bekle(() => Baglanti.I.YeniSurum != null, 10f));
+                Assert.True(Oyun.AgBekle(() => Baglanti.I.YeniSurum != null, 10f));
                 Ayarlar.I.MenuGoster(true);
                 Assert.Contains("Yeni sürüm var: 9.9.9", Oyun.Metinler());
 
                 // With the server stopped the check says it retries, and it does after 10 s.
                 sunucu.Dispose();
                 Ayarlar.I.KodGir("KS-AAAA-BBBB");
-                Assert.True(Oyun.Bekle(() => Baglanti.I.DurumMetni == "İnternet bağlantısı yok, yeniden deneniyor…", 10f));
+                Assert.True(Oyun.AgBekle(() => Baglanti.I.DurumMetni == "İnternet bağlantısı yok, yeniden deneniyor…", 10f));
                 Oyun.Kare();
                 Assert.Contains("İnternet bağlantısı yok, yeniden deneniyor…", Oyun.Metinler());
                 sunucu = Sunucu(port);
-                Assert.True(Oyun.Bekle(() => Baglanti.I.DurumMetni == "Oyun kodu geçerli değil", 15f));
+                Assert.True(Oyun.AgBekle(() => Baglanti.I.DurumMetni == "Oyun kodu geçerli değil", 15f));
             }
             finally { sunucu.Dispose(); }
         }
@@ -79,7 +79,7 @@ namespace ObneRex.Tests
             Assert.Equal(new Color(1, .8f, .2f), Nokta);
 
             // The how-to-play cards get the server's gift images; a rebuilt list takes them from the cache at once.
-            Assert.True(Oyun.Bekle(() => KartResimleri().Length == 10 && KartResimleri().All(r => r.texture != null), 10f));
+            Assert.True(Oyun.AgBekle(() => KartResimleri().Length == 10 && KartResimleri().All(r => r.texture != null), 10f));
             var eski = KartResimleri();
             NasilOynanir.I.Yenile();
             var yeni = KartResimleri().Except(eski).ToArray();
@@ -115,7 +115,7 @@ namespace ObneRex.Tests
             using var sunucu = Sunucu(port);
             Oyun.Baslat("-sunucu", "http://127.0.0.1:" + port, "-kod", "KS-AAAA-BBBB");
             var b = Baglanti.I;
-            Assert.True(Oyun.Bekle(() => b.DurumMetni == "Oyun kodu geçerli değil", 10f));
+            Assert.True(Oyun.AgBekle(() => b.DurumMetni == "Oyun kodu geçerli değil", 10f));
 
             // A gift before ready is dropped.
             const string gul = "{\"type\":\"gift\",\"user\":{\"name\":\"ali\",\"avatar\":\"ali.png\"},\"giftName\":\"Rose\",\"giftId\":5655,\"count\":3,\"diamonds\":1}";
@@ -137,7 +137,7 @@ namespace ObneRex.Tests
             Assert.Equal("@ali  <color=#FFD54A>ŞAPLAK</color>", SonKartYazi());
             Assert.Equal(18f, ChaosManager.I.Bar);
             var avatar = SonKart().Find("Maske/Resim").GetComponent<RawImage>();
-            Assert.True(Oyun.Bekle(() => avatar.texture != null, 10f));
+            Assert.True(Oyun.AgBekle(() => avatar.texture != null, 10f));
 
             // The server's draft: by name, by id, the unknown-gift fallback; the list follows it.
             b.Isle("{\"type\":\"ayarlar\",\"ayarlar\":{\"hediyeler\":[{\"hediye\":\"Rose\",\"aksiyon\":\"ice\"},"
@@ -164,7 +164,7 @@ namespace ObneRex.Tests
             Assert.Empty(KartResimleri());
             b.Isle("{\"type\":\"giftlist\",\"gifts\":[{\"giftName\":\"Universe\",\"giftImage\":\"universe.png\"}]}");
             Oyun.Kare();
-            Assert.True(Oyun.Bekle(() => KartResimleri().Length == 1 && KartResimleri()[0].texture != null, 10f));
+            Assert.True(Oyun.AgBekle(() => KartResimleri().Length == 1 && KartResimleri()[0].texture != null, 10f));
             Assert.Empty(Oyun.Hatalar());
         }
     }

@@ -97,6 +97,22 @@ namespace ObneRex.Tests
             return kosul();
         }
 
+        /// <summary>
+        /// As Bekle, for answers that come over the network: once the game time is spent, frames go on
+        /// in real time until as many wall-clock seconds have passed.
+        /// </summary>
+        public static bool AgBekle(Func<bool> kosul, float sn)
+        {
+            var saat = System.Diagnostics.Stopwatch.StartNew();
+            for (int i = 0; ; i++)
+            {
+                if (kosul()) return true;
+                if (i >= sn * 60f && saat.Elapsed.TotalSeconds >= sn) return false;
+                Motor.Kare();
+                if (i >= sn * 60f) System.Threading.Thread.Sleep(10);
+            }
+        }
+
         /// <summary>The opening panel's ready, then the run's start.</summary>
         public static void Hazir()
         {
