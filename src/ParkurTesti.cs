@@ -466,7 +466,7 @@ namespace ObneRex
                 // half extents. The full lane width is covered between 0.15 m and 1.75 m above the
                 // floor, in a 0.25 m slice that matches the step.
                 var kutu = new Vector3(KENAR, 0.8f, 0.125f);
-                var e = Physics.OverlapBox(kok.TransformPoint(new Vector3(0f, 0.95f, z)), kutu, kok.rotation, a, QueryTriggerInteraction.Collide);
+                var e = Physics.OverlapBox(kok.TransformPoint(new Vector3(0f, 0.95f, z)), kutu, kok.rotation, a, QueryTriggerInteraction.Ignore);
                 var dolu = new List<Vector2>();
                 foreach (var c in e)
                 {

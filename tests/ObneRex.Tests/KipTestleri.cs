@@ -67,7 +67,7 @@ namespace ObneRex.Tests
     public sealed class Kipler : IDisposable
     {
         readonly string kok = Path.Combine(Path.GetTempPath(), "obnerex-kip-" + Guid.NewGuid().ToString("N"));
-        public readonly Calisma Pilot, Yol, Hediye, Reklam;
+        public readonly Calisma Pilot, Yol, Hediye, Reklam, Parkur;
 
         public Kipler()
         {
@@ -75,11 +75,12 @@ namespace ObneRex.Tests
             Yol = new Calisma(kok, "-yolkare", "-screen-width", "540", "-screen-height", "960");
             Hediye = new Calisma(kok, "-hediyekare");
             Reklam = new Calisma(kok, "-reklamkare");
+            Parkur = new Calisma(kok, "-parkurtesti");
         }
 
         public void Dispose()
         {
-            foreach (var c in new[] { Pilot, Yol, Hediye, Reklam }) c.Durdur();
+            foreach (var c in new[] { Pilot, Yol, Hediye, Reklam, Parkur }) c.Durdur();
             Directory.Delete(kok, true);
         }
     }
@@ -157,6 +158,18 @@ namespace ObneRex.Tests
             Assert.Equal(270, kareler.Length);
             Assert.Equal("k_00269.jpg", Path.GetFileName(kareler[^1]));
             Assert.Equal((1080, 1920), Boyu(kareler[0]));
+        }
+
+        [Fact]
+        public void ParkurtestiGecitVeLazerTetiginiDuvarSaymaz()
+        {
+            string klasor = kipler.Parkur.Bitis(180);
+            var satir = File.ReadAllLines(Path.Combine(klasor, "parkur.txt"));
+            // The checkpoint's and the slide-under laser's triggers let the runner through.
+            Assert.DoesNotContain(satir, s => s.Contains("yol kapali"));
+            Assert.Contains(satir, s => s.Contains(" pres ") && s.Contains(" bant "));
+            Assert.Contains("merdiven denemesi 6 / 6", satir);
+            Assert.StartsWith("OZET HATA 0 ", satir[^1]);
         }
     }
 }
