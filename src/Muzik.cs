@@ -140,9 +140,9 @@ namespace ObneRex
                 for (int ch = 0; ch < 2; ch++)
                 {
                     int son = (n - cap + i) * 2 + ch;
-                    // Over 441 frames the tail is blended toward the matching opening samples,
-                    // from all tail at i = 0 to almost all head.
-                    v[son] = Mathf.Lerp(v[son], v[i * 2 + ch], bl);
+                    // Over 441 frames the tail is blended toward the first frame, where playback
+                    // wraps to, from all tail at i = 0 to almost all first frame.
+                    v[son] = Mathf.Lerp(v[son], v[ch], bl);
                 }
             }
             var clip = AudioClip.Create("KaosDongu", n, 2, HZ, false);

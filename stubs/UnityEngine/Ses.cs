@@ -22,6 +22,12 @@ namespace UnityEngine
             return true;
         }
 
+        public bool GetData(float[] d, int ofset)
+        {
+            Array.Copy(veri, ofset * channels, d, 0, Math.Min(d.Length, veri.Length - ofset * channels));
+            return true;
+        }
+
         /// <summary>A 16-bit PCM WAV file.</summary>
         internal static AudioClip WavOku(string ad, byte[] b)
         {

@@ -97,6 +97,11 @@ namespace ObneRex.Tests
             Assert.Equal("KaosDongu", kaynak.clip.name);
             Assert.Equal(15f, kaynak.clip.length, 2);
             Assert.True(kaynak.isPlaying && kaynak.loop);
+            // The last frame leads into the first, where the loop wraps: no click at the seam.
+            var ornek = new float[kaynak.clip.samples * 2];
+            kaynak.clip.GetData(ornek, 0);
+            for (int ch = 0; ch < 2; ch++)
+                Assert.True(Mathf.Abs(ornek[ornek.Length - 2 + ch] - ornek[ch]) < 0.01f, ornek[ornek.Length - 2 + ch] + " -> " + ornek[ch]);
             GameSettings.Aktif.muzikDuzeyi = 0.5f;
             GameSettings.Aktif.anaSes = 0.25f;
             Oyun.Kare();
