@@ -128,7 +128,7 @@ namespace ObneRex
 
                 ParticleSystem.ColorOverLifetimeModule col = ps.colorOverLifetime;
                 col.enabled = true;
-                col.color = Renk(new Color(c.r, c.g, c.b, c.a), new Color(c.r, c.g, c.b, c.a), new Color(c.r, c.g, c.b, 0f));
+                col.color = Renk(Color.white, Color.white, new Color(1f, 1f, 1f, 0f));
 
                 ps.Play();
                 for (int k = 0; k < adet; k++)

@@ -264,9 +264,10 @@ namespace ObneRex
                 catch (Exception e) { Hata("Isle istisna (" + (m.Length > 40 ? m.Substring(0, 40) : m) + "): " + e.GetType().Name + " " + e.Message); }
                 yield return new WaitForSeconds(0.2f);
             }
-            // Sends an empty hediyeler list after the ayarlar messages above. Any exception is
-            // ignored.
-            try { Baglanti.I.Isle("{\"type\":\"ayarlar\",\"ayarlar\":{\"hediyeler\":[]}}"); } catch (Exception) { }
+            // Sends an empty hediyeler list after the ayarlar messages above. An exception is
+            // reported like theirs.
+            try { Baglanti.I.Isle("{\"type\":\"ayarlar\",\"ayarlar\":{\"hediyeler\":[]}}"); }
+            catch (Exception e) { Hata("Isle istisna (bos hediyeler): " + e.GetType().Name + " " + e.Message); }
             yield return Bekle(8f);
 
             // ---------- TÜM seviyeler sırayla ----------

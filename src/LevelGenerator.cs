@@ -968,6 +968,7 @@ namespace ObneRex
             // Dar panolarda ve her beşinci panoda logo + web adresi
             if (altKat || uz < 7.5f)
             {
+                if (uz < 3.4f) return;   // too short for the logo and the text
                 ReklamPano.Logo(u, new Vector3(-uz * 0.5f + 1.5f, H * 0.58f, -0.02f), 1.6f, 0.25f);
                 var ad = Mathf.Min(0.11f, (uz - 3.4f) / (12 * 4.4f));
                 var altMetin = "obnerex.com";

@@ -379,7 +379,7 @@ namespace ObneRex
         {
             // layer 2 is Unity's Ignore Raycast layer.
             int mask = ~(1 << 2); // Ignore Raycast katmani haric
-            float cukurBas = -1f;
+            float cukurBas = float.NaN;   // no gap open; the scan starts at negative z
             float hiz = kosu;
             float sureyi = hiz * Thava; // oyuncu ziplayip ne kadar gidebiliyor
             var tr = kok.GetComponentsInChildren<Trambolin>();
@@ -397,10 +397,10 @@ namespace ObneRex
                 }
                 if (!var)
                 {
-                    if (cukurBas < 0f) cukurBas = z;
+                    if (float.IsNaN(cukurBas)) cukurBas = z;
                     continue;
                 }
-                if (cukurBas >= 0f)
+                if (!float.IsNaN(cukurBas))
                 {
                     float cukur = z - cukurBas;
                     // cukurun hemen onundeki trambolin varsa cukur onun menziliyle olculur
@@ -428,10 +428,10 @@ namespace ObneRex
                         Zor(s, "bosluk " + cukur.ToString("0.0") + " m (z " + cukurBas.ToString("0")
                             + "): ziplanmaz, alt kattan gecilir");
                 }
-                cukurBas = -1f;
+                cukurBas = float.NaN;
             }
             // the scan ended with a gap still open.
-            if (cukurBas >= 0f)
+            if (!float.IsNaN(cukurBas))
                 Hata(s, "parkur sonunda zemin yok (z " + cukurBas.ToString("0") + ")");
         }
 

@@ -245,7 +245,7 @@ namespace ObneRex
             kayma = kaymaSuresi;
             // The center is half the height so the capsule bottom stays at the feet.
             kapsul.height = 0.9f; kapsul.center = new Vector3(0, 0.45f, 0);
-            Vector3 v = rb.linearVelocity; v.x *= 1.25f; v.z *= 1.25f; rb.linearVelocity = v;   // kaymada hizlandir
+            Vector3 v = rb.linearVelocity - zeminHizi; v.x *= 1.25f; v.z *= 1.25f; rb.linearVelocity = v + zeminHizi;   // kaymada hizlandir
             Ses.Cal("kay", transform.position, 0.45f);
         }
         void KaymaBitir()

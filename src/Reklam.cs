@@ -35,9 +35,9 @@ namespace ObneRex
             int a = System.Array.IndexOf(args, "-reklamkare");
             // The folder is the word right after the option. The scene name is the optional word
             // after that, so "-reklamkare out fps" records the "fps" scene and "-reklamkare out"
-            // records "tokat".
+            // records "tokat", as does "-reklamkare out -ekran".
             string klasor = args[a + 1];
-            string sahne = a + 2 < args.Length ? args[a + 2] : "tokat";
+            string sahne = a + 2 < args.Length && !args[a + 2].StartsWith("-") ? args[a + 2] : "tokat";
             bool ekran = System.Array.IndexOf(args, "-ekran") >= 0;
             System.IO.Directory.CreateDirectory(klasor);
             GameSettings p = GameSettings.Aktif;

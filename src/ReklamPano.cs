@@ -430,7 +430,7 @@ namespace ObneRex
                     K(c, new Vector3(0, -0.85f, -0.01f), new Vector3(1.85f, 1.35f, 0.03f), new Color(0.8f, 0.15f, 0.15f));
                     K(c, new Vector3(0, -0.85f, -0.03f), new Vector3(0.55f, 0.55f, 0.02f), MAVI, 45);
                     K(c, new Vector3(0, -0.85f, -0.04f), new Vector3(0.25f, 0.25f, 0.02f), SARI, 45);
-                    for (int i = 0; i < 4; i++) K(c, new Vector3(-0.65f + i * 0.43f, -0.85f, -0.03f), new Vector3(0.12f, 0.12f, 0.02f), SARI, 45);
+                    for (int i = 0; i < 4; i++) K(c, new Vector3(-0.65f + i * 0.43f, -0.85f, -0.04f), new Vector3(0.12f, 0.12f, 0.02f), SARI, 45);
                     C(k, new Vector3(0, 1f, -0.1f), new Vector3(0.06f, 1.2f, 0.06f), GUMUS, 90);
                     Baloncuk(k, 4, -1f, 1f, -1f, -0.6f);
                     break;
@@ -464,7 +464,7 @@ namespace ObneRex
                     // centred on the pivot, and it runs at the drum's bounce speed of 5.
                     var k2 = G(k, new Vector3(0.85f, 0.75f, -0.5f));
                     var h2 = H(k2); h2.sal = new Vector3(0, 0, 35); h2.salHiz = 5f;
-                    K(k2, new Vector3(-0.35f, -0.35f, 0), new Vector3(0.07f, 0.9f, 0.07f), KAHVE, 45);
+                    K(k2, new Vector3(-0.35f, -0.35f, 0), new Vector3(0.07f, 0.9f, 0.07f), KAHVE, -45);
                     S(k2, new Vector3(-0.68f, -0.68f, 0), new Vector3(0.2f, 0.2f, 0.2f), BEYAZ);
                     break;
                 }

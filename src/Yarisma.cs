@@ -334,8 +334,10 @@ namespace ObneRex
         public float metre = 1;
         private Material m;
         private float o;
+        // The belt's material is its own copy (LevelGenerator.Bant), so it goes with the belt.
         private void Start()
-        { Renderer r = GetComponent<Renderer>(); m = r.material; }
+        { Renderer r = GetComponent<Renderer>(); m = r.sharedMaterial; }
+        private void OnDestroy() { Destroy(m); }
         private void Update()
         {
             // The offset is in texture repeats. hiz / metre repeats per second make the texture
