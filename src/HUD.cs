@@ -265,9 +265,9 @@ namespace ObneRex
             kart.SetParent(akisKok, false);
             kart.anchorMin = kart.anchorMax = new Vector2(1, 1); kart.pivot = new Vector2(1, 1);
             kart.sizeDelta = new Vector2(500, 62);
-            var cizgi = kart.GetComponent<Image>();
-            cizgi.color = new Color(0, 0, 0, .50f);
-            cizgi.raycastTarget = false;
+            var arkaPlan = kart.GetComponent<Image>();
+            arkaPlan.color = new Color(0, 0, 0, .50f);
+            arkaPlan.raycastTarget = false;
             var grup = kart.gameObject.AddComponent<CanvasGroup>();
             // avatar çerçevesi: yuvarlak maske
             var av = new GameObject("Maske", typeof(RectTransform), typeof(Image), typeof(Mask)).GetComponent<RectTransform>();
@@ -432,11 +432,11 @@ namespace ObneRex
             if (b != null)
             {
                 float t = b.Kalan;
-                int dk = Mathf.FloorToInt(t);
+                int sn = Mathf.FloorToInt(t);
                 // Whole seconds and hundredths, each padded to two digits. For example, t = 7.39
-                // gives dk = 7, cs = 39 and shows "07.39".
-                int cs = Mathf.FloorToInt((t - dk) * 100);
-                sayac.text = dk.ToString("00") + "." + cs.ToString("00");
+                // gives sn = 7, cs = 39 and shows "07.39".
+                int cs = Mathf.FloorToInt((t - sn) * 100);
+                sayac.text = sn.ToString("00") + "." + cs.ToString("00");
 
                 // 5/10 sn eşiklerinde renk GEÇİŞİ tek seferlik uygulanır (gradyan ColorStop'lardan ufak çöp üretir)
                 bool son5s = b.Isliyor && t <= 5f;
