@@ -488,7 +488,7 @@ namespace ObneRex
             {
                 seviye.text = "";
                 // The level is always shown out of a fixed 100.
-                seviyeRozet.text = "SEVİYE <size=48>" + gm.Seviye + "</size><size=30> / " + 100 + "</size>";
+                seviyeRozet.text = "SEVİYE <size=48>" + gm.Seviye + "</size><size=30> / " + GameManager.SON_SEVIYE + "</size>";
                 // A changed win count restarts a .35 s pop. The badge's parent starts at 1 + .35 *
                 // .8 = 1.28× and shrinks back to 1×.
                 if (gm.Win != sonWin) { sonWin = gm.Win; winRozet.text = "★ WIN " + gm.Win; winPop = .35f; }
