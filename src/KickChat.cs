@@ -99,7 +99,7 @@ namespace ObneRex
             {
                 // Order is id, then server name, then fallback, then local table; an id of 0
                 // always skips the id lookup.
-                if (hediyeId != 0 && sunucuKimlik.TryGetValue(hediyeId, out Eylem cok)) return cok;
+                if (hediyeId != 0 && sunucuKimlik.TryGetValue(hediyeId, out Eylem kimlikEylem)) return kimlikEylem;
                 if (sunucu.TryGetValue(ad, out Eylem e)) return e;
                 // Once a server draft is loaded, a set fallback action answers every unmatched
                 // gift, so the local table is reached only when no fallback is set.
