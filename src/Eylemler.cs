@@ -163,9 +163,9 @@ public class Eylemler : MonoBehaviour
                 kalkanKure.localScale = new Vector3(1.6f, 2.3f, 1.6f) * nabiz;
                 // In the last 3 s the alpha swings between 0 and 0.16 with a 0.5 s period, so it
                 // blinks twice per second.
-                float sf = KalkanKalan < 3f
+                float alfa = KalkanKalan < 3f
                     ? Mathf.PingPong(Time.time * 4f, 1f) * 0.16f : 0.16f;
-                kalkanMat.SetColor("_BaseColor", new Color(0.3f, 0.8f, 1f, sf));
+                kalkanMat.SetColor("_BaseColor", new Color(0.3f, 0.8f, 1f, alfa));
             }
         }
     }
@@ -249,7 +249,7 @@ public class Eylemler : MonoBehaviour
             // Smoothstep (3u² − 2u³) eases the glide in and out. For example, u = 0.25 becomes
             // 0.156.
             u = u * u * (3f - 2f * u);
-            t.position = Dk(u);
+            t.position = SuzulusKonumu(u);
             // Yan düşmüş el: başparmak aşağı bakıyor, parmaklar çakan tarafa
             t.rotation = Quaternion.LookRotation(-o.Model.right * yan, Vector3.up)
                          * Quaternion.Euler(0, 0, -yan * Mathf.Lerp(40, 0, u))
@@ -293,7 +293,7 @@ public class Eylemler : MonoBehaviour
         // The glide path is recomputed every frame from the player's current centre and facing, so
         // the hand follows a moving player. It starts 9 units to the side and ends 1.3 × olcek ×
         // 0.6 away: 2.65 for super, 1.87 for normal.
-        Vector3 Dk(float u)
+        Vector3 SuzulusKonumu(float u)
         {
             Vector3 m = o.Merkez, r = o.Model.right;
             return m + r * yan * Mathf.Lerp(9f, 1.3f * olcek * 0.6f, u) +
