@@ -219,8 +219,7 @@ namespace ObneRex
         {
             var pc = PlayerController.I;
             if (!pc) return;
-            float z = pc.transform.position.z;
-            StartCoroutine(FinalAkis(z));
+            StartCoroutine(FinalAkis(pc.transform.position.z));
         }
 
         IEnumerator FinalAkis(float z)
