@@ -145,7 +145,7 @@ namespace ObneRex
         public Hareket hareket;
         private Material m;
         private Color r;
-        private void Start() { Renderer x = GetComponent<Renderer>(); m = x.material; r = m.GetColor("_BaseColor"); }
+        private void Start() { m = GetComponent<Renderer>().material; r = m.GetColor("_BaseColor"); }
         private void Update()
         {
             float d = hareket.Durum;
@@ -336,7 +336,7 @@ namespace ObneRex
         private float o;
         // The belt's material is its own copy (LevelGenerator.Bant), so it goes with the belt.
         private void Start()
-        { Renderer r = GetComponent<Renderer>(); m = r.sharedMaterial; }
+        { m = GetComponent<Renderer>().sharedMaterial; }
         private void OnDestroy() { Destroy(m); }
         private void Update()
         {
