@@ -102,7 +102,7 @@ namespace ObneRex
             var s = MiniJson.Nesne(r.downloadHandler.text);
             if (s == null || !MiniJson.Bool(s, "ok")) yield break;
             var v = MiniJson.Metin(s, "surum");
-            if (Surum(v) > Surum("1.0.16")) YeniSurum = v;
+            if (Surum(v) > Surum(OyunAdi.SURUM)) YeniSurum = v;
         }
 
         /// <summary>
