@@ -71,7 +71,7 @@ namespace ObneRex
             return arr.Length == 0 ? null : arr[Random.Range(0, arr.Length)];
         }
 
-        public static void Cal(string ad, Vector3 a, float duzey = 1f, float perde = 1f)
+        public static void Cal(string ad, Vector3 konum, float duzey = 1f, float perde = 1f)
         {
             // Names not in KARISIM play at level 0.3.
             float kat; if (!KARISIM.TryGetValue(ad, out kat)) kat = 0.3f;
