@@ -65,63 +65,63 @@ namespace ObneRex
                 new[] { 55, 59, 62 }      // G
             };
             int[] bas = { 45, 41, 36, 43 }; // A2 F C G
-            float srcD = 0f, padD = 0f, src2State = 0f, src2Prev = 0f;
+            float padD = 0f, basD = 0f, oncekiGurultu = 0f;
             for (int i = 0; i < n; i++)
             {
                 float t = i / (float)HZ;
-                float vt = t / beat, vzn = (int)vt, vin = (vt - vzn) * beat;
-                int bar_id = (int)(vzn / 4);       // 0..7
+                float vt = t / beat, vurusNo = (int)vt, vin = (vt - vurusNo) * beat;
+                int takt = (int)(vurusNo / 4);       // 0..7
                 // Each chord lasts two bars: Am in bars 0–1, F in 2–3, C in 4–5, G in 6–7.
-                int prog = (bar_id / 2) % 4;
+                int prog = (takt / 2) % 4;
                 // Rises from 0.35 at the beat start to 1 after 0.22 s, ducking bass, arp and pad
                 // under the kick.
                 float zarfVurus = Mathf.Clamp01(vin / 0.22f);
                 zarfVurus = 0.35f + 0.65f * zarfVurus * zarfVurus;
 
                 // KICK — 45 Hz'ye kayan dalga + hızlı zarf
-                float frag = Mathf.Sin(2f * Mathf.PI * (45f + 110f * Mathf.Exp(-vin * 28f)) * vin)
+                float kick = Mathf.Sin(2f * Mathf.PI * (45f + 110f * Mathf.Exp(-vin * 28f)) * vin)
                            * Mathf.Exp(-vin * 7f) * 0.9f;
-                if (bar_id == 7 && (int)vzn % 4 == 3) frag *= 0.3f; // döngü sonunda kick kısılır
+                if (takt == 7 && (int)vurusNo % 4 == 3) kick *= 0.3f; // döngü sonunda kick kısılır
                 // SNARE/CLAP — 2. ve 4. vuruşta gürültü
                 float sn = 0f;
                 // Zero-based beats 1 and 3, with a 10 ms linear attack.
-                if ((int)vzn % 2 == 1)
+                if ((int)vurusNo % 2 == 1)
                     sn = ((float)(gurultu.NextDouble() * 2 - 1)) * Mathf.Exp(-vin * 22f) * 0.45f
                          * (vin < 0.01f ? vin * 100f : 1f);
                 // HI-HAT — yüksek geçiren gürültü, 16'lıklarda, her vuruşun 3. 16'lığında açık
                 float subT = vt * 4f % 1f, subN = (int)(vt * 4f) % 4;
                 float su = subT * beat / 4f;
-                float ind = ((float)(gurultu.NextDouble() * 2 - 1));
+                float hamGurultu = ((float)(gurultu.NextDouble() * 2 - 1));
                 // The first difference of white noise acts as a crude high-pass filter.
-                float yhp = ind - src2Prev; src2Prev = ind;
-                float hh = yhp * Mathf.Exp(-su * (subN == 2 ? 30f : 70f)) * (subN == 2 ? 0.22f : 0.08f);
+                float tizGurultu = hamGurultu - oncekiGurultu; oncekiGurultu = hamGurultu;
+                float hh = tizGurultu * Mathf.Exp(-su * (subN == 2 ? 30f : 70f)) * (subN == 2 ? 0.22f : 0.08f);
                 // BAS — testere dalga + düşük geçiren
                 float bassHz = Nota(bas[prog]);
                 float ph = (t * bassHz) % 1f * 2f - 1f;   // testere
-                src2State += (ph - src2State) * 0.08f;     // lowpass
-                float bs = src2State * 0.55f * (subN == 0 ? 0.25f : 1f)
+                basD += (ph - basD) * 0.08f;     // lowpass
+                float bs = basD * 0.55f * (subN == 0 ? 0.25f : 1f)
                            * Mathf.Exp(-su * 6.0f);
                 // PAD — akorun 3 notası, hafif akortsuz testere çiftleri, yumuşatılmış
                 int[] ch = akor[prog];
-                float ap = 0f;
+                float padToplam = 0f;
                 foreach (int k in ch)
                 {
                     float fh = Nota(k);
                     // Two saws per note, the second 0.6% sharp. The sum lies within ±6, which is
                     // why padD divides by 6.
-                    ap += (t * fh % 1f) * 2f - 1f + (t * fh * 1.006f % 1f) * 2f - 1f;
+                    padToplam += (t * fh % 1f) * 2f - 1f + (t * fh * 1.006f % 1f) * 2f - 1f;
                 }
-                padD += (ap / 6f - padD) * 0.035f;
+                padD += (padToplam / 6f - padD) * 0.035f;
                 // arp — akor notalarında 16'lıklar, bir oktav üstte
-                int[] st = akor[prog];
+                int[] arpAkor = akor[prog];
                 // Steps through the chord each sixteenth. A 3-note cycle over 4-sixteenth beats
                 // shifts the pattern. Sixteenths 6–7 of every 8 go up a second octave.
-                float arpHz = Nota(st[(int)(vt * 4f) % 3] + 12 + (((int)(vt * 4f) % 8 >= 6) ? 12 : 0));
+                float arpHz = Nota(arpAkor[(int)(vt * 4f) % 3] + 12 + (((int)(vt * 4f) % 8 >= 6) ? 12 : 0));
                 float arp = ((t * arpHz % 1f < 0.5f) ? 1f : -1f) * Mathf.Exp(-su * 14f) * 0.09f;
-                if (bar_id < 2) arp *= 0f;        // ilk iki takt arpejsiz — daha hafif giriş
+                if (takt < 2) arp *= 0f;        // ilk iki takt arpejsiz — daha hafif giriş
 
-                float sol = frag + sn + hh + (bs + arp * 0.9f + padD * 0.32f) * zarfVurus;
-                float sag = frag + sn * 0.9f + hh * 1.2f + (bs + arp * 1.1f + padD * 0.32f) * zarfVurus;
+                float sol = kick + sn + hh + (bs + arp * 0.9f + padD * 0.32f) * zarfVurus;
+                float sag = kick + sn * 0.9f + hh * 1.2f + (bs + arp * 1.1f + padD * 0.32f) * zarfVurus;
                 v[i * 2] = sol; v[i * 2 + 1] = sag;
             }
             // tepe düzeyi + tanh yumuşak kırpma
