@@ -118,7 +118,7 @@ namespace ObneRex
                 // shifts the pattern. Sixteenths 6–7 of every 8 go up a second octave.
                 float arpHz = Nota(arpAkor[(int)(vt * 4f) % 3] + 12 + (((int)(vt * 4f) % 8 >= 6) ? 12 : 0));
                 float arp = ((t * arpHz % 1f < 0.5f) ? 1f : -1f) * Mathf.Exp(-su * 14f) * 0.09f;
-                if (takt < 2) arp *= 0f;        // ilk iki takt arpejsiz — daha hafif giriş
+                if (takt < 2) arp = 0f;        // ilk iki takt arpejsiz — daha hafif giriş
 
                 float sol = kick + sn + hh + (bs + arp * 0.9f + padD * 0.32f) * zarfVurus;
                 float sag = kick + sn * 0.9f + hh * 1.2f + (bs + arp * 1.1f + padD * 0.32f) * zarfVurus;
