@@ -209,9 +209,9 @@ namespace ObneRex
             for (float t = 0f; t < .35f; t += Time.unscaledDeltaTime)
             {
                 if (Time.timeScale <= 0f) yield break; // araya pause/denet kiyameti girdi: ölçeği bozma
-                float a = Mathf.Lerp(.3f, 1f, t / .35f);
-                Time.timeScale = a;
-                Time.fixedDeltaTime = .02f * a;
+                float olcek = Mathf.Lerp(.3f, 1f, t / .35f);
+                Time.timeScale = olcek;
+                Time.fixedDeltaTime = .02f * olcek;
                 yield return null;
             }
             if (Time.timeScale > 0f)
@@ -252,13 +252,13 @@ namespace ObneRex
             return cam;
         }
 
-        IEnumerator Sonra(float sn, System.Action is_)
+        IEnumerator Sonra(float sn, System.Action eylem)
         {
             yield return new WaitForSeconds(sn);
             // Cleared before the call because the action, such as SeviyeBasla, may store a new
             // coroutine here.
             bekleyen = null;
-            is_();
+            eylem();
         }
     }
 }
