@@ -205,36 +205,36 @@ namespace ObneRex
             rb.linearVelocity = new Vector3(yatay.x + zeminHizi.x, dusey, yatay.z + zeminHizi.z);
 
             // govdenin yonu: kayarken kayma yonu, yoksa istenen yon
-            Vector3 kovalaVeri = kayma > 0f ? yatay : (istenen.sqrMagnitude > 0.01f ? istenen : Vector3.zero);
-            if (ThirdPersonCamera.FpsAktif && kayma <= 0f) kovalaVeri = kameraIleri;   // birinci sahis: bakilan yone don
+            Vector3 govdeYonu = kayma > 0f ? yatay : (istenen.sqrMagnitude > 0.01f ? istenen : Vector3.zero);
+            if (ThirdPersonCamera.FpsAktif && kayma <= 0f) govdeYonu = kameraIleri;   // birinci sahis: bakilan yone don
             // 1 - exp(-k·dt) turns faster in first person (k 14) than in third person (k 7),
             // independent of frame rate.
-            if (kovalaVeri.sqrMagnitude > 0.01f)
-                Model.rotation = Quaternion.Slerp(Model.rotation, Quaternion.LookRotation(new Vector3(kovalaVeri.x, 0, kovalaVeri.z)), 1f - Mathf.Exp(-(ThirdPersonCamera.FpsAktif ? 14f : 7f) * dt));
+            if (govdeYonu.sqrMagnitude > 0.01f)
+                Model.rotation = Quaternion.Slerp(Model.rotation, Quaternion.LookRotation(new Vector3(govdeYonu.x, 0, govdeYonu.z)), 1f - Mathf.Exp(-(ThirdPersonCamera.FpsAktif ? 14f : 7f) * dt));
         }
 
         void ZeminBak()
         {
-            RaycastHit zYerde = default;
+            RaycastHit zemin = default;
             float r = kapsul.radius * 0.9f;
             Vector3 zBaslangic = transform.position + Vector3.up * (r + 0.15f);
             bool oncekiYerde = Yerde;
             // Grounded only when rising slower than 4 m/s, so the jump's 8.8 m/s is not snapped
             // back to ground on the next step. Normals with y at or below 0.55 count as wall, not
             // floor. The mask skips layer 2, where the player sits.
-            Yerde = rb.linearVelocity.y < 4f && Physics.SphereCast(zBaslangic, r, Vector3.down, out zYerde, 0.3f, ~(1 << 2), QueryTriggerInteraction.Ignore) && zYerde.normal.y > 0.55f;
+            Yerde = rb.linearVelocity.y < 4f && Physics.SphereCast(zBaslangic, r, Vector3.down, out zemin, 0.3f, ~(1 << 2), QueryTriggerInteraction.Ignore) && zemin.normal.y > 0.55f;
             zeminHizi = Vector3.zero;
             if (Yerde)
             {
-                var tasiyici = zYerde.collider.GetComponentInParent<TasiyiciZemin>();
+                var tasiyici = zemin.collider.GetComponentInParent<TasiyiciZemin>();
                 // Only the platform's horizontal velocity is carried; its vertical motion is left
                 // to collisions.
                 if (tasiyici != null) { zeminHizi = tasiyici.Hiz; zeminHizi.y = 0f; }
                 // Positive when landing lower than the last grounded or peak height. Above 0.9 m a
                 // landing pose plays, scaled by drop / 2.6; above 1.2 m a sound also plays.
-                float zedelenme = sonYerdeY - transform.position.y;
-                if (!oncekiYerde && zedelenme > 1.2f) Ses.Cal("dusus", transform.position, 0.55f);
-                if (!oncekiYerde && zedelenme > 0.9f) Rig.Inis(zedelenme / 2.6f);
+                float dususBoyu = sonYerdeY - transform.position.y;
+                if (!oncekiYerde && dususBoyu > 1.2f) Ses.Cal("dusus", transform.position, 0.55f);
+                if (!oncekiYerde && dususBoyu > 0.9f) Rig.Inis(dususBoyu / 2.6f);
                 sonYerdeY = transform.position.y;
             }
             else sonYerdeY = Mathf.Max(sonYerdeY, transform.position.y);
