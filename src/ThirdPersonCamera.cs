@@ -131,11 +131,11 @@ namespace ObneRex
                 HUD.I?.Bildir("Kamera: " + (GameSettings.Aktif.fpsKamera ? "FPS (gözden)" : "TPS (arkadan)"));
             }
 
-            bool bomdaElde = BombController.I == null || BombController.I.Elde;
+            bool bombaElde = BombController.I == null || BombController.I.Elde;
             if (!rig) rig = k.GetComponentInChildren<CharacterRig>();
             // First-person is wanted only when not fainted, holding the bomb (or with no bomb
             // controller), and not getting up.
-            bool fpsHedef = GameSettings.Aktif.fpsKamera && !k.Baygin && bomdaElde && !(rig && rig.Kalkiyor);
+            bool fpsHedef = GameSettings.Aktif.fpsKamera && !k.Baygin && bombaElde && !(rig && rig.Kalkiyor);
             yaw += girdi.x;
             // Each view keeps its own pitch, so switching back restores the previous angle.
             if (fpsHedef) fpsEgim = Mathf.Clamp(fpsEgim - girdi.y, -50f, 62f); else egim = Mathf.Clamp(egim - girdi.y, -10f, 60f);
@@ -156,18 +156,18 @@ namespace ObneRex
                 // Follows the run only when the stick is past 0.3, speed is above 2, and movement
                 // is within about 37° of the stick (dot > 0.8).
                 bool kontrol = istek.sqrMagnitude > 0.09f && !k.KontrolKaybinda && yatayHiz.magnitude > 2f && Vector3.Dot(yatayHiz.normalized, istek.normalized) > 0.8f;
-                Vector3 bobmra = Vector3.zero;
-                if (!bomdaElde && BombController.I != null && BombController.I.Govde != null)
+                Vector3 bombaYonu = Vector3.zero;
+                if (!bombaElde && BombController.I != null && BombController.I.Govde != null)
                 {
-                    bobmra = BombController.I.Govde.position - k.transform.position;
-                    bobmra.y = 0f;
+                    bombaYonu = BombController.I.Govde.position - k.transform.position;
+                    bombaYonu.y = 0f;
                 }
-                if (bomdaElde || kontrol || bobmra.magnitude > 1.5f)
+                if (bombaElde || kontrol || bombaYonu.magnitude > 1.5f)
                 {
                     // With the bomb in hand the yaw returns to world forward (0°).
-                    float hedefAci = bomdaElde ? 0f
+                    float hedefAci = bombaElde ? 0f
                         : kontrol ? Quaternion.LookRotation(yatayHiz).eulerAngles.y
-                        : Quaternion.LookRotation(bobmra).eulerAngles.y;
+                        : Quaternion.LookRotation(bombaYonu).eulerAngles.y;
                     yaw = Mathf.LerpAngle(yaw, hedefAci, 1f - Mathf.Exp(-1.6f * dt));
                     egim = Mathf.Lerp(egim, egimVarsayilan, 1f - Mathf.Exp(-1f * dt));
                 }
@@ -209,8 +209,8 @@ namespace ObneRex
             Vector3 yon = rot * Vector3.back;
             // The offsets are eased, so the actual direction is cast again to keep the camera out
             // of walls.
-            if (Physics.SphereCast(hedefYumusak, 0.3f, yon, out RaycastHit rgida, hedefMesafe, ~(1 << 2), QueryTriggerInteraction.Ignore))
-                tam = Mathf.Min(tam, Mathf.Max(0.8f, rgida.distance - 0.1f));
+            if (Physics.SphereCast(hedefYumusak, 0.3f, yon, out RaycastHit isabet, hedefMesafe, ~(1 << 2), QueryTriggerInteraction.Ignore))
+                tam = Mathf.Min(tam, Mathf.Max(0.8f, isabet.distance - 0.1f));
             // Mesafe kısalırken anında (duvara girmesin), uzarken yumuşak değişir.
             mesafeAnlik = tam < mesafeAnlik ? tam : Mathf.Lerp(mesafeAnlik, tam, 1f - Mathf.Exp(-5f * dt));
             Vector3 poz = hedefYumusak + yon * mesafeAnlik;
@@ -230,7 +230,7 @@ namespace ObneRex
             FpsKarisim = fpsA;
             if (fpsA > 0.001f)
             {
-                Vector3 yy = k.Hiz; yy.y = 0f; float hiz = Mathf.Clamp01(yy.magnitude / 7f);
+                Vector3 yatayHiz = k.Hiz; yatayHiz.y = 0f; float hiz = Mathf.Clamp01(yatayHiz.magnitude / 7f);
                 // Head bob advances only on the ground, at 6 to 11 rad/s depending on speed.
                 sallanma += dt * (6f + 5f * hiz) * (k.Yerde ? 1f : 0f);
                 kayA = Mathf.MoveTowards(kayA, k.Kayiyor ? 1f : 0f, dt * (k.Kayiyor ? 5f : 2.6f));
@@ -247,16 +247,16 @@ namespace ObneRex
                 // After the opening burst of 1, the slide FOV eases to 0.55 at 1.2 per second.
                 kayFov = Mathf.MoveTowards(kayFov, k.Kayiyor ? 0.55f : 0f, dt * 1.2f);
                 kayYatis = Mathf.Lerp(kayYatis, k.Kayiyor ? 4.5f : 0f, 1f - Mathf.Exp(-6f * dt));
-                float uFov = Mathf.InverseLerp(20f, 60f, fpsEgim); // aşağı baktıkça göz biraz öne kayar
-                var gozTav = k.transform.position + Vector3.up * (1.66f - KaymaInis + Mathf.Abs(Mathf.Sin(sallanma)) * 0.045f * hiz)
-                             + Quaternion.Euler(0f, yaw, 0f) * new Vector3(Mathf.Sin(sallanma * .5f) * 0.03f * hiz, 0f, 0.12f + uFov * 0.22f);
+                float asagiBakis = Mathf.InverseLerp(20f, 60f, fpsEgim); // aşağı baktıkça göz biraz öne kayar
+                var gozPoz = k.transform.position + Vector3.up * (1.66f - KaymaInis + Mathf.Abs(Mathf.Sin(sallanma)) * 0.045f * hiz)
+                             + Quaternion.Euler(0f, yaw, 0f) * new Vector3(Mathf.Sin(sallanma * .5f) * 0.03f * hiz, 0f, 0.12f + asagiBakis * 0.22f);
                 // poz minus the unshaken position is the shake offset, so first-person gets the
                 // same hit.
-                if (sarsSure > 0f) gozTav += poz - (hedefYumusak + yon * mesafeAnlik); // göz/kamera vuruşu birlikte
-                var egimFps = Quaternion.Euler(fpsEgim, yaw, Mathf.Sin(sallanma * .5f) * .6f * hiz + kayYatis);
+                if (sarsSure > 0f) gozPoz += poz - (hedefYumusak + yon * mesafeAnlik); // göz/kamera vuruşu birlikte
+                var rotFps = Quaternion.Euler(fpsEgim, yaw, Mathf.Sin(sallanma * .5f) * .6f * hiz + kayYatis);
                 float kar = Mathf.SmoothStep(0f, 1f, fpsA);
                 // SmoothStep eases the start and end of the view switch.
-                poz = Vector3.Lerp(poz, gozTav, kar); rot = Quaternion.Slerp(rot, egimFps, kar);
+                poz = Vector3.Lerp(poz, gozPoz, kar); rot = Quaternion.Slerp(rot, rotFps, kar);
             }
             else
             {
