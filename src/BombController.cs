@@ -12,7 +12,7 @@ namespace ObneRex
     {
         public static BombController I;
         Rigidbody rb;
-        BoxCollider kure;
+        BoxCollider kutu;
         Transform gorunus;       // el/sırt/yerdeki model
         Transform fitilUcu;      // LED (ışık noktası)
         Material govdeMat;       // ekran emisyonu (kırmızı nabız)
@@ -60,9 +60,9 @@ namespace ObneRex
             rb.collisionDetectionMode = CollisionDetectionMode.ContinuousDynamic;
             rb.linearDamping = 0.1f;
             rb.angularDamping = 0.4f;
-            kure = gameObject.AddComponent<BoxCollider>();
-            kure.size = new Vector3(0.52f, 0.2f, 0.30f) * OLCEK;
-            kure.sharedMaterial = new PhysicsMaterial("Bomba")
+            kutu = gameObject.AddComponent<BoxCollider>();
+            kutu.size = new Vector3(0.52f, 0.2f, 0.30f) * OLCEK;
+            kutu.sharedMaterial = new PhysicsMaterial("Bomba")
             { bounciness = 0.45f, dynamicFriction = 0.5f, staticFriction = 0.5f,
               bounceCombine = PhysicsMaterialCombine.Maximum };
 
@@ -81,7 +81,7 @@ namespace ObneRex
             Material deri = Malzeme.Doku("deri", new Color(0.36f, 0.40f, 0.24f), 0.6f, 0.42f);
             Material beyaz = Malzeme.Al("C4Kil", new Color(0.86f, 0.84f, 0.76f), 0.15f);
             Material kaucuk = Malzeme.Doku("kaucuk", new Color(0.09f, 0.09f, 0.10f), 0.5f, 0.35f);
-            Material govdeMat2 = Malzeme.Al("C4Kasa", new Color(0.05f, 0.05f, 0.055f), 0.55f, .1f);
+            Material kasaMat = Malzeme.Al("C4Kasa", new Color(0.05f, 0.05f, 0.055f), 0.55f, .1f);
             Material vidaMat = Malzeme.Al("C4Vida", new Color(0.6f, 0.6f, 0.62f), 0.7f, 1f);
 
             // deri kılıf: 3 blok (dolu astar + iki tel) + 2 kauçuk bant
@@ -103,7 +103,7 @@ namespace ObneRex
                     new Vector3(0.045f, 0.12f, 0.276f), kaucuk, false);
             // saatin altlık kasası
             Malzeme.Sekil(PrimitiveType.Cube, "Kasa", gorunus, new Vector3(0f, 0.082f, 0f),
-                new Vector3(0.34f, 0.054f, 0.20f), govdeMat2, false);
+                new Vector3(0.34f, 0.054f, 0.20f), kasaMat, false);
             foreach (Vector3 v in new[] { new Vector3(-.155f, .11f, -.085f), new Vector3(.155f, .11f, -.085f),
                      new Vector3(-.155f, .11f, .085f), new Vector3(.155f, .11f, .085f) })
                 Malzeme.Sekil(PrimitiveType.Cylinder, "Vida", gorunus, v, new Vector3(.014f,.002f,.014f), vidaMat, false);
@@ -129,9 +129,8 @@ namespace ObneRex
                 for (int s = 0; s < 7; s++)
                 {
                     bool yatay = s == 0 || s == 3 || s == 6; // üst/alt/orta
-                    var parLocal = hane;
                     var rr = Malzeme.Sekil(PrimitiveType.Cube, "Seg", gorunus,
-                        parLocal + parcalar[s],
+                        hane + parcalar[s],
                         yatay ? new Vector3(.0323f, .002f, .008f) : new Vector3(.008f, .002f, .0289f),
                         segSonuk, false).GetComponent<Renderer>();
                     rr.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
@@ -305,7 +304,7 @@ namespace ObneRex
             // player.
             rb.interpolation = RigidbodyInterpolation.None;
             rb.isKinematic = true;
-            kure.enabled = false;
+            kutu.enabled = false;
             transform.SetParent(p.Rig.ElNoktasi, false);
             transform.localPosition = Vector3.zero;
             transform.localRotation = Quaternion.identity;
@@ -326,9 +325,9 @@ namespace ObneRex
             Elde = false;
             rb.isKinematic = false;
             rb.interpolation = RigidbodyInterpolation.Interpolate;
-            kure.enabled = true;
+            kutu.enabled = true;
             if (p != null) foreach (var c in p.Rig.Carpismalar)
-                Physics.IgnoreCollision(kure, c, true);
+                Physics.IgnoreCollision(kutu, c, true);
             Vector3 y = darbe.sqrMagnitude > 0.01f ? darbe.normalized : Random.onUnitSphere;
             // Throw speed is the player's velocity plus 4..11 m/s along the hit, plus 5 m/s
             // upward. Example: a hit of magnitude 200 adds 200/40 = 5 m/s. A hit below 0.1
@@ -467,7 +466,7 @@ namespace ObneRex
             if (Elde) transform.SetParent(null, true);
             Elde = false;
             rb.isKinematic = true;
-            kure.enabled = false;
+            kutu.enabled = false;
             var p = PlayerController.I;
             if (p != null)
             {
