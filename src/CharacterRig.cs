@@ -23,9 +23,9 @@ namespace ObneRex
                 var kalcaL = anim.GetBoneTransform(HumanBodyBones.LeftUpperLeg);
                 var kalcaR = anim.GetBoneTransform(HumanBodyBones.RightUpperLeg);
                 Vector3 on = Vector3.ProjectOnPlane(transform.parent ? transform.parent.forward : transform.forward, Vector3.up);
-                Vector3 ko = Vector3.Cross(omuzR.position - omuzL.position, Vector3.up);
-                Vector3 ba = Vector3.Cross(kalcaR.position - kalcaL.position, Vector3.up);
-                return $"omuz={Vector3.SignedAngle(on, ko, Vector3.up):0} kalca={Vector3.SignedAngle(on, ba, Vector3.up):0} " +
+                Vector3 omuzYon = Vector3.Cross(omuzR.position - omuzL.position, Vector3.up);
+                Vector3 kalcaYon = Vector3.Cross(kalcaR.position - kalcaL.position, Vector3.up);
+                return $"omuz={Vector3.SignedAngle(on, omuzYon, Vector3.up):0} kalca={Vector3.SignedAngle(on, kalcaYon, Vector3.up):0} " +
                        $"kalkisT={kalkisT:0.00} kalkA={agirlik[5]:0.00}";
             }
         }
@@ -102,15 +102,15 @@ namespace ObneRex
             foreach (var t in obj.GetComponentsInChildren<Transform>(true)) t.gameObject.layer = FIZIK_K;
 
             // Tum Renderer'lar Kosucu malzemesiyle boyanir.
-            var rendersarr = obj.GetComponentsInChildren<Renderer>();
+            var rendererlar = obj.GetComponentsInChildren<Renderer>();
             var mat = Resources.Load<Material>("Malzeme/Kosucu");
-            if (mat) foreach (var rn in rendersarr)
+            if (mat) foreach (var rn in rendererlar)
             {
                 var dizi = rn.sharedMaterials;
                 for (int i = 0; i < dizi.Length; i++) dizi[i] = mat;
                 rn.sharedMaterials = dizi;
             }
-            foreach (var rn in rendersarr)
+            foreach (var rn in rendererlar)
             {
                 rn.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.On;
                 // Kapsama alaninin disinda donmesin.
@@ -323,14 +323,14 @@ namespace ObneRex
 
         void FizikAyarla(bool ragdoll, Vector3 hiz)
         {
-            foreach (var kv in k.Values)
+            foreach (var kemik in k.Values)
             {
                 // While animated, bodies are kinematic with colliders off, so the animation moves
                 // them and they do not collide.
-                kv.rb.isKinematic = !ragdoll;
-                kv.col.enabled = ragdoll;
-                kv.rb.interpolation = ragdoll ? RigidbodyInterpolation.Interpolate : RigidbodyInterpolation.None;
-                if (ragdoll) { kv.rb.linearVelocity = hiz; kv.rb.angularVelocity = Vector3.zero; }
+                kemik.rb.isKinematic = !ragdoll;
+                kemik.col.enabled = ragdoll;
+                kemik.rb.interpolation = ragdoll ? RigidbodyInterpolation.Interpolate : RigidbodyInterpolation.None;
+                if (ragdoll) { kemik.rb.linearVelocity = hiz; kemik.rb.angularVelocity = Vector3.zero; }
             }
             // Ragdoll kapanirken kemikler bag konumlarina geri konur; en buyuk kayma olculur.
             if (!ragdoll && bagKonum != null)
@@ -339,11 +339,11 @@ namespace ObneRex
                 // Hips are left where physics put them; all other bones go back to their stored
                 // local positions, because joints can stretch the chain. Slip is in world units:
                 // 0.02 local at a parent scale of 1.1 is 0.022 m.
-                var varlik = anim.GetBoneTransform(HumanBodyBones.Hips);   // kalca serbest kalir
+                var kalcaKemik = anim.GetBoneTransform(HumanBodyBones.Hips);   // kalca serbest kalir
                 for (int i = 0; i < tumKemikler.Length; i++)
                 {
                     var x = tumKemikler[i];
-                    if (x == null || x == anim.transform || x == varlik) continue;
+                    if (x == null || x == anim.transform || x == kalcaKemik) continue;
                     kayma = Mathf.Max(kayma, (x.localPosition - bagKonum[i]).magnitude * x.parent.lossyScale.x);
                     x.localPosition = bagKonum[i];
                 }
@@ -408,8 +408,8 @@ namespace ObneRex
             // Olustur puts on that layer. The ray starts 0.5 m above the hips and reaches 4 m, so
             // floors up to 3.5 m below the hips are found; otherwise the floor is taken as 0.9 m
             // below.
-            if (Physics.Raycast(kalcaD + Vector3.up * 0.5f, Vector3.down, out var zrh, 4f, ~(1 << 2), QueryTriggerInteraction.Ignore))
-                zeminY = zrh.point.y;
+            if (Physics.Raycast(kalcaD + Vector3.up * 0.5f, Vector3.down, out var zemin, 4f, ~(1 << 2), QueryTriggerInteraction.Ignore))
+                zeminY = zemin.point.y;
             Vector3 bakis = Vector3.ProjectOnPlane(Kafa.position - Kalca.position, Vector3.up);
             // If the head is almost straight above the hips (under 0.1 m sideways), the model's
             // forward is used instead.
@@ -529,9 +529,9 @@ namespace ObneRex
             // Yavas kosu, hizli kosuyla ayni adim fazinda tutulur.
             if (agirlik[(int)K.Jog] > 0.01f && agirlik[(int)K.Kos] > 0.01f)
             {
-                float la = klip[(int)K.Kos].GetAnimationClip().length, lo = klip[(int)K.Jog].GetAnimationClip().length;
-                if (la > 0.01f && lo > 0.01f)
-                    klip[(int)K.Jog].SetTime(Mathf.Repeat((float)klip[(int)K.Kos].GetTime() / la, 1f) * lo);
+                float kosBoy = klip[(int)K.Kos].GetAnimationClip().length, jogBoy = klip[(int)K.Jog].GetAnimationClip().length;
+                if (kosBoy > 0.01f && jogBoy > 0.01f)
+                    klip[(int)K.Jog].SetTime(Mathf.Repeat((float)klip[(int)K.Kos].GetTime() / kosBoy, 1f) * jogBoy);
             }
             // Frame-rate independent smoothing. At 60 fps a rate of 7 gives 0.110 per frame, and
             // the faster slide rate of 16 gives 0.234.
@@ -621,22 +621,22 @@ namespace ObneRex
             { var x = anim.GetBoneTransform(h); if (x) x.localScale = Vector3.one / s; }
 
             // Kafanin koke gore yuksekligi ve onu yumusatilir.
-            float bakT = Vector3.Dot(Kafa.position - kok.position, kok.up);
-            float bakA = Vector3.Dot(Kafa.position - kok.position, kok.forward);
+            float kafaY = Vector3.Dot(Kafa.position - kok.position, kok.up);
+            float kafaZ = Vector3.Dot(Kafa.position - kok.position, kok.forward);
             // A value of zero or less means not yet set, so the first frame starts from the
             // current head height.
-            if (kafaYort <= 0f) { kafaYort = bakT; kafaZort = bakA; }
+            if (kafaYort <= 0f) { kafaYort = kafaY; kafaZort = kafaZ; }
             // Adaptive rate: 3/s for height changes under 0.04 m, rising to 18/s at 0.15 m. A
             // 0.095 m change gives about 10.5/s.
-            kafaYort = Mathf.Lerp(kafaYort, bakT,
-                1f - Mathf.Exp(-Mathf.Lerp(3f, 18f, Mathf.InverseLerp(0.04f, 0.15f, Mathf.Abs(bakT - kafaYort))) * dt));
-            kafaZort = Mathf.Lerp(kafaZort, bakA, 1f - Mathf.Exp(-3f * dt));
+            kafaYort = Mathf.Lerp(kafaYort, kafaY,
+                1f - Mathf.Exp(-Mathf.Lerp(3f, 18f, Mathf.InverseLerp(0.04f, 0.15f, Mathf.Abs(kafaY - kafaYort))) * dt));
+            kafaZort = Mathf.Lerp(kafaZort, kafaZ, 1f - Mathf.Exp(-3f * dt));
 
-            var obLeft = anim.GetBoneTransform(HumanBodyBones.LeftUpperArm);
-            var obRight = anim.GetBoneTransform(HumanBodyBones.RightUpperArm);
-            Vector3 omuzG = (obLeft && obRight)
-                            ? kok.InverseTransformPoint((obLeft.position + obRight.position) * 0.5f)   // iki omzun ortasi
-                            : new Vector3(0f, bakT - 0.28f, bakA);
+            var omuzL = anim.GetBoneTransform(HumanBodyBones.LeftUpperArm);
+            var omuzR = anim.GetBoneTransform(HumanBodyBones.RightUpperArm);
+            Vector3 omuzG = (omuzL && omuzR)
+                            ? kok.InverseTransformPoint((omuzL.position + omuzR.position) * 0.5f)   // iki omzun ortasi
+                            : new Vector3(0f, kafaY - 0.28f, kafaZ);
             // A zero vector means not yet set.
             if (omuzOrt == Vector3.zero) omuzOrt = omuzG;
             omuzOrt = Vector3.Lerp(omuzOrt, omuzG, 1f - Mathf.Exp(-Mathf.Lerp(3f, 18f, Mathf.InverseLerp(0.04f, 0.15f, (omuzG - omuzOrt).magnitude)) * dt));
@@ -732,9 +732,9 @@ namespace ObneRex
             float kalcaW = Mathf.Clamp01(1f - agirlik[5] - agirlik[4]) * (kalkisT < 0f ? 1f : 0f);
             if (kalcaL && kalcaR)
             {
-                Vector3 ba = Vector3.Cross(kalcaR.position - kalcaL.position, Vector3.up);
+                Vector3 kalcaYon = Vector3.Cross(kalcaR.position - kalcaL.position, Vector3.up);
                 Vector3 on = Vector3.ProjectOnPlane(kok.forward, Vector3.up);
-                float sapma = ba.sqrMagnitude > 1e-4f && on.sqrMagnitude > 1e-4f ? Vector3.SignedAngle(on, ba, Vector3.up) : 0f;
+                float sapma = kalcaYon.sqrMagnitude > 1e-4f && on.sqrMagnitude > 1e-4f ? Vector3.SignedAngle(on, kalcaYon, Vector3.up) : 0f;
                 // Angles over 100° are treated as zero twist rather than corrected.
                 if (Mathf.Abs(sapma) > 100f) sapma = 0f;
                 kalcaSapma = Mathf.Lerp(kalcaSapma, sapma, 1f - Mathf.Exp(-10f * dt));
@@ -792,12 +792,12 @@ namespace ObneRex
         /// </summary>
         void Kavra(bool sol, Vector3 parmak, Vector3 ust, Vector3 iceri, float w)
         {
-            var koK = anim.GetBoneTransform(sol ? HumanBodyBones.LeftHand : HumanBodyBones.RightHand);
-            var koI = anim.GetBoneTransform(sol ? HumanBodyBones.LeftMiddleProximal : HumanBodyBones.RightMiddleProximal);
-            if (!koK || !koI) return;
+            var elK = anim.GetBoneTransform(sol ? HumanBodyBones.LeftHand : HumanBodyBones.RightHand);
+            var ortaK = anim.GetBoneTransform(sol ? HumanBodyBones.LeftMiddleProximal : HumanBodyBones.RightMiddleProximal);
+            if (!elK || !ortaK) return;
 
             // First turns the hand so the wrist-to-middle-knuckle line points along parmak.
-            koK.rotation = Quaternion.Slerp(koK.rotation, Quaternion.FromToRotation(koI.position - koK.position, parmak) * koK.rotation, w);
+            elK.rotation = Quaternion.Slerp(elK.rotation, Quaternion.FromToRotation(ortaK.position - elK.position, parmak) * elK.rotation, w);
 
             var eliUst = anim.GetBoneTransform(sol ? HumanBodyBones.LeftIndexProximal : HumanBodyBones.RightIndexProximal);
             var eliIc = anim.GetBoneTransform(sol ? HumanBodyBones.LeftLittleProximal : HumanBodyBones.RightLittleProximal);
@@ -808,7 +808,7 @@ namespace ObneRex
                 Vector3 ustNokta = Vector3.ProjectOnPlane(eliUst.position - eliIc.position, parmak);
                 Vector3 eliNokta = Vector3.ProjectOnPlane(ust, parmak);
                 if (ustNokta.sqrMagnitude > 1e-6f && eliNokta.sqrMagnitude > 1e-6f)
-                    koK.rotation = Quaternion.Slerp(koK.rotation, Quaternion.FromToRotation(ustNokta, eliNokta) * koK.rotation, w);
+                    elK.rotation = Quaternion.Slerp(elK.rotation, Quaternion.FromToRotation(ustNokta, eliNokta) * elK.rotation, w);
             }
 
             // Parmaklar eklem eklem kivrilir.
@@ -835,11 +835,11 @@ namespace ObneRex
             var basParmak = sol
                 ? new[] { HumanBodyBones.LeftThumbProximal, HumanBodyBones.LeftThumbIntermediate, HumanBodyBones.LeftThumbDistal }
                 : new[] { HumanBodyBones.RightThumbProximal, HumanBodyBones.RightThumbIntermediate, HumanBodyBones.RightThumbDistal };
-            Vector3 gozIleri = Vector3.ProjectOnPlane(parmak, ust);
+            Vector3 basParmakYon = Vector3.ProjectOnPlane(parmak, ust);
             // Thumb direction: mostly along the fingers, turned inward and slightly up, so it
             // closes from the opposite side.
-            gozIleri = gozIleri.normalized * 0.8f + iceri * 0.45f + ust * 0.10f;
-            var hedefB = gozIleri.normalized;
+            basParmakYon = basParmakYon.normalized * 0.8f + iceri * 0.45f + ust * 0.10f;
+            var hedefB = basParmakYon.normalized;
             for (int p = 0; p < 3; p++)
             {
                 var ba = anim.GetBoneTransform(basParmak[p]);
