@@ -26,7 +26,7 @@ namespace ObneRex
                 Vector3 omuzYon = Vector3.Cross(omuzR.position - omuzL.position, Vector3.up);
                 Vector3 kalcaYon = Vector3.Cross(kalcaR.position - kalcaL.position, Vector3.up);
                 return $"omuz={Vector3.SignedAngle(on, omuzYon, Vector3.up):0} kalca={Vector3.SignedAngle(on, kalcaYon, Vector3.up):0} " +
-                       $"kalkisT={kalkisT:0.00} kalkA={agirlik[5]:0.00}";
+                       $"kalkisT={kalkisT:0.00} kalkA={agirlik[(int)K.Kalk]:0.00}";
             }
         }
 
@@ -202,7 +202,7 @@ namespace ObneRex
             }
             var cikis = AnimationPlayableOutput.Create(graf, "cikis", anim);
             cikis.SetSourcePlayable(mikser);
-            agirlik[0] = hedefA[0] = 1f;
+            agirlik[(int)K.Dur] = hedefA[(int)K.Dur] = 1f;
             Agirliklar();
             graf.Play();
         }
@@ -426,7 +426,7 @@ namespace ObneRex
             var clip = Klip("LayToIdle");
             // The get-up lasts at most 1.8 s.
             kalkisSure = clip ? Mathf.Min(1.8f, clip.length) : 1f;
-            klip[5].SetTime(0);
+            klip[(int)K.Kalk].SetTime(0);
             kalkisT = 0f;
             // Starts at 0.3 because LateUpdate divides by 0.3, so the saved ragdoll pose has full
             // weight on the first frame and fades to zero over 0.3 s; after 0.15 s it still has
@@ -497,7 +497,7 @@ namespace ObneRex
             {
                 // The slide restarts only once its weight has decayed below 0.05, so a continuing
                 // slide is not reset every frame.
-                if (hedefA[(int)K.Kay] == 0f && agirlik[(int)K.Kay] < 0.05f) klip[4].SetTime(0);   // ilk an — bastan baslasin
+                if (hedefA[(int)K.Kay] == 0f && agirlik[(int)K.Kay] < 0.05f) klip[(int)K.Kay].SetTime(0);   // ilk an — bastan baslasin
                 hedefA[(int)K.Kay] = 1f;
             }
             else if (!yerde)
@@ -511,8 +511,8 @@ namespace ObneRex
                 else if (h < 0.6f) { float t = Mathf.InverseLerp(0.05f, 0.6f, h); hedefA[(int)K.Dur] = 1f - t; hedefA[(int)K.Jog] = t; }
                 else { float t = Mathf.InverseLerp(0.6f, 0.95f, h); hedefA[(int)K.Jog] = 1f - t; hedefA[(int)K.Kos] = t; }
                 // Klip hizi oyuncunun hizina gore.
-                klip[1].SetSpeed(Mathf.Lerp(0.85f, 1.3f, h));
-                klip[2].SetSpeed(Mathf.Lerp(0.85f, 1.15f, h));
+                klip[(int)K.Jog].SetSpeed(Mathf.Lerp(0.85f, 1.3f, h));
+                klip[(int)K.Kos].SetSpeed(Mathf.Lerp(0.85f, 1.15f, h));
             }
             if (dansT > 0f)
             {
@@ -523,7 +523,7 @@ namespace ObneRex
                 if (yerde && !kayiyor && hiz01 < 0.25f) Hedefle(K.Dans);
             }
             // Havalaninca ziplama klibi bastan baslar.
-            if (sonYerde && !yerde) klip[3].SetTime(0);
+            if (sonYerde && !yerde) klip[(int)K.Havada].SetTime(0);
             sonYerde = yerde;
             }
             // Yavas kosu, hizli kosuyla ayni adim fazinda tutulur.
@@ -566,7 +566,7 @@ namespace ObneRex
         public void Dans(float sure)
         {
             dansT = sure;
-            klip[7].SetTime(0);
+            klip[(int)K.Dans].SetTime(0);
         }
 
         /// <summary>Havadan iniste inis klibini bastan baslatir.</summary>
@@ -575,7 +575,7 @@ namespace ObneRex
             if (Ragdoll) return;
             inisT = 0f;
             inisGuc = Mathf.Clamp01(guc);
-            klip[6].SetTime(0);
+            klip[(int)K.Inis].SetTime(0);
         }
 
         public Transform KokT => kok;
@@ -729,7 +729,7 @@ namespace ObneRex
             var kalcaR = anim.GetBoneTransform(HumanBodyBones.RightUpperLeg);
             // Hip straightening fades out as the get-up and slide weights rise, and is off during
             // a get-up: a slide weight of 0.3 leaves 0.7.
-            float kalcaW = Mathf.Clamp01(1f - agirlik[5] - agirlik[4]) * (kalkisT < 0f ? 1f : 0f);
+            float kalcaW = Mathf.Clamp01(1f - agirlik[(int)K.Kalk] - agirlik[(int)K.Kay]) * (kalkisT < 0f ? 1f : 0f);
             if (kalcaL && kalcaR)
             {
                 Vector3 kalcaYon = Vector3.Cross(kalcaR.position - kalcaL.position, Vector3.up);
@@ -881,9 +881,7 @@ namespace ObneRex
         }
 
         /// <summary>
-        /// Values must match the order of the clip names in Hareketler and the size-8 arrays,
-        /// because several places index klip[4], klip[5], klip[6] and agirlik[5] by literal number
-        /// rather than by this enum.
+        /// Values must match the order of the clip names in Hareketler and the size-8 arrays.
         /// </summary>
         enum K
         {
