@@ -645,14 +645,13 @@ namespace ObneRex
             Vector3 omuzD = kok.TransformPoint(new Vector3(0f, omuzOrt.y, omuzOrt.z));
 
             bool dikey = Ekran.Dikey;
-            var eli = ElNoktasi;
             if (!birinci)
-                eli.position = omuzD + kok.forward * 0.30f - kok.up * 0.27f;
+                ElNoktasi.position = omuzD + kok.forward * 0.30f - kok.up * 0.27f;
             else
             {
                 Vector3 gozAlt = kok.position + Vector3.up * ((dikey ? 1.15f : 1.24f) - ThirdPersonCamera.KaymaInis);
                 Vector3 kafaYon = Vector3.ProjectOnPlane(kok.forward, Vector3.up);
-                eli.position = gozAlt + kafaYon.normalized * (dikey ? 0.72f : 0.62f);
+                ElNoktasi.position = gozAlt + kafaYon.normalized * (dikey ? 0.72f : 0.62f);
             }
             ElNoktasi.rotation = kok.rotation;
 
