@@ -20,12 +20,12 @@ namespace ObneRex
         public float havadaIvme = 18f;
         public float ekYercekimi = 14f;
         public float kaymaSuresi = 0.75f;
-        [Header("Trol etkileri (Adim 3 doldurur)")]
+        [Header("Trol etkileri")]
         [Range(0.02f, 1f)] public float zeminTutusu = 1f;
 
         private Vector2 hYumusak;
         public const float KALKIS_KORUMA = 1f;        // kalkinca bu kadar darbesiz
-        public bool Kalkan;                            // kalkan pikabunda: vurulmaz
+        public bool Kalkan;                            // kalkan acikken: vurulmaz
         public bool Sersem;                            // sersem gorunum
         private Transform yildizlar;
         /// <summary>
