@@ -60,12 +60,12 @@ namespace ObneRex
             // Only levels n-1 to n+2 are kept, clamped to 1..100. Level 1 keeps 1–3 and level 100
             // keeps 99–100.
             int alt = Mathf.Max(1, n - 1), ust = Mathf.Min(100, n + 2);
-            var yenilen = new List<int>();
+            var silinecek = new List<int>();
             // Keys are collected first because a Dictionary can't be changed while it is being
             // enumerated.
             foreach (int s in kurulu.Keys)
-                if (s < alt || s > ust) yenilen.Add(s);
-            foreach (int s in yenilen)
+                if (s < alt || s > ust) silinecek.Add(s);
+            foreach (int s in silinecek)
             {
                 // Destroy takes effect at the end of the frame. Deactivating first removes
                 // colliders and renderers right away.
@@ -454,17 +454,17 @@ namespace ObneRex
             bool son = kurulan >= 100;
             CiftYazi(g, son ? "BİTİŞ" : "CHECKPOINT", new Vector3(0, 7.2f, -0.19f), son ? 0.13f : 0.1f, son ? new Color(1f, 0.85f, 0.2f) : new Color(0.45f, 1f, 0.55f), 0.38f);
             // Bayrak + dama
-            Material bw = Mat("Beyaz", new Color(0.9f, 0.9f, 0.9f), 0.4f, 0f), bb = SiyahBoya;
+            Material beyaz = Mat("Beyaz", new Color(0.9f, 0.9f, 0.9f), 0.4f, 0f), siyah = SiyahBoya;
             // 22 squares of 0.5 m span x -5.25..5.25.
             for (int i = 0; i < 22; i++)
                 for (int j = 0; j < 2; j++)
                     Kutu(g, "Bayrak", new Vector3(-5.25f + i * 0.5f, 5.95f - j * 0.5f, 0), new Vector3(0.5f, 0.5f, 0.03f),
-                        (i + j) % 2 == 0 ? bw : bb, false);
+                        (i + j) % 2 == 0 ? beyaz : siyah, false);
             // 10 × 2 one-metre floor squares cover x -5..5 and z -1..1.
             for (int i = 0; i < 10; i++)
                 for (int j = 0; j < 2; j++)
                     Kutu(g, "Dama", new Vector3(-4.5f + i, 0.006f, -0.5f + j), new Vector3(1f, 0.01f, 1f),
-                        (i + j) % 2 == 0 ? bw : bb, false);
+                        (i + j) % 2 == 0 ? beyaz : siyah, false);
             // Bitiş tetiği (oyuncu içeri girince galibiyet)
             var tetik = new GameObject("Tetik");
             tetik.transform.SetParent(g, false);
@@ -590,21 +590,21 @@ namespace ObneRex
             for (int i = 0; i < n; i++)
             {
                 float h = rnd.NextDouble() < 0.5 ? 1f : 1.6f;
-                float g = R(1.2f, 2.6f);
+                float gen = R(1.2f, 2.6f);
                 Vector3 p = new Vector3(R(-3.6f, 3.6f), h / 2f, z0 + 2f + i * (MODUL - 4f) / n);
                 // Every third box is a cushion; the rest are crates.
                 GameObject o = (i % 3 == 2)
-                    ? Kutu(kok, "Kutu", p, new Vector3(g, h, 1.4f), Minder(i % 2 == 0 ? tema.vurgu : tema.ikinci))
-                    : Sandik(kok, p, new Vector3(g, h, 1.4f));
-                // Odd boxes move. They are re-centred at x 0 so the amplitude 4.6 - g/2 keeps the
-                // outer edge at ±4.6, inside the 10 m floor. For g = 2 the amplitude is 3.6.
+                    ? Kutu(kok, "Kutu", p, new Vector3(gen, h, 1.4f), Minder(i % 2 == 0 ? tema.vurgu : tema.ikinci))
+                    : Sandik(kok, p, new Vector3(gen, h, 1.4f));
+                // Odd boxes move. They are re-centred at x 0 so the amplitude 4.6 - gen/2 keeps the
+                // outer edge at ±4.6, inside the 10 m floor. For gen = 2 the amplitude is 3.6.
                 if (i % 2 == 1)
                 {
                     o.transform.localPosition = new Vector3(0f, h / 2f, p.z);
                     o.AddComponent<Rigidbody>();
                     var hr = o.AddComponent<Hareket>();
                     hr.tur = HareketTuru.GidipGel;
-                    hr.mesafe = new Vector3(4.6f - g / 2f, 0, 0);
+                    hr.mesafe = new Vector3(4.6f - gen / 2f, 0, 0);
                     hr.hiz = 1.1f * hk;
                     hr.faz = R(0f, 6.28f);
                     o.AddComponent<TasiyiciZemin>();
@@ -652,7 +652,7 @@ namespace ObneRex
         void Cekicler(float z0)
         {
             int n = rnd.NextDouble() < 0.5 ? 2 : 3;
-            Material m = Celik, k = Minder(tema.vurgu);
+            Material m = Celik, minder = Minder(tema.vurgu);
             for (int i = 0; i < n; i++)
             {
                 // With n = 2, hammers stand at +3 and +15; with n = 3, at +3, +9 and +15. Max(1,
@@ -677,7 +677,7 @@ namespace ObneRex
 
                 Malzeme.Sekil(PrimitiveType.Cylinder, "Kol", mil.transform, new Vector3(0, -3.3f, 0), new Vector3(0.2f, 3.3f, 0.2f), m, false);
                 var kafa = Malzeme.Sekil(PrimitiveType.Cylinder, "CekicKafa", mil.transform, new Vector3(0, -6.6f, 0),
-                    new Vector3(1.6f, 1.3f, 1.6f), k, true);
+                    new Vector3(1.6f, 1.3f, 1.6f), minder, true);
                 // Turns the cylinder so the head lies along x.
                 kafa.transform.localRotation = Quaternion.Euler(0, 0, 90f);
                 for (int s = -1; s <= 1; s += 2)
@@ -708,9 +708,9 @@ namespace ObneRex
                 // Neighbouring sweepers turn in opposite directions, and the rotation value scales
                 // with hk.
                 h.aci = (i % 2 == 0 ? 95f : -95f) * hk; h.hiz = 1f; h.faz = R(0f, 3f);
-                var e = Kutu(d.transform, "Kol", Vector3.zero, new Vector3(9.4f, 0.45f, 0.45f), Minder(tema.vurgu));
-                UyariSerit(e.transform, new Vector3(0, 0.5f, 0f), 1f, false, 1.02f, 0.04f, 14);
-                var eg = e.AddComponent<Engel>();
+                var kol = Kutu(d.transform, "Kol", Vector3.zero, new Vector3(9.4f, 0.45f, 0.45f), Minder(tema.vurgu));
+                UyariSerit(kol.transform, new Vector3(0, 0.5f, 0f), 1f, false, 1.02f, 0.04f, 14);
+                var eg = kol.AddComponent<Engel>();
                 eg.itme = 9f; eg.yukari = 6f; eg.bayginlik = 1.2f;
             }
         }
@@ -764,16 +764,16 @@ namespace ObneRex
         {
             // Recorded before anything is built, so Iskele skips this stretch.
             bosluklar.Add(new Vector2(z0, z0 + boy));
-            var ag = new GameObject("AltKat").transform;
-            ag.SetParent(kok, false);
+            var altKat = new GameObject("AltKat").transform;
+            altKat.SetParent(kok, false);
             // The water has no collider. The basin top at ALT_Y (-2.6 - 0.2 + 0.2) catches the
             // player.
             if (su)
             {
                 // Havuz: alt kat zemini + su
-                Kutu(ag, "HavuzTaban", new Vector3(0, ALT_Y - 0.2f, z0 + boy / 2f),
+                Kutu(altKat, "HavuzTaban", new Vector3(0, ALT_Y - 0.2f, z0 + boy / 2f),
                      new Vector3(ALT_GEN, 0.4f, boy), Malzeme.Doku("kaucuk", new Color(0.55f, 0.85f, 1f), 3f, 0.6f));
-                Kutu(ag, "Su", new Vector3(0, ALT_Y + 0.5f, z0 + boy / 2f),
+                Kutu(altKat, "Su", new Vector3(0, ALT_Y + 0.5f, z0 + boy / 2f),
                      new Vector3(ALT_GEN, 0.04f, boy), Mat("SuGunduz", new Color(0.12f, 0.55f, 0.85f), 0.97f, 0.05f), false);
                 return;
             }
@@ -788,7 +788,7 @@ namespace ObneRex
             derin = boy / sira;
             for (int i = 0; i < sira; i++)
                 for (int j = 0; j < sutun; j++)
-                    Kutu(ag, "Minder", new Vector3(-ALT_GEN / 2f + gen * (j + 0.5f), ALT_Y - 0.2f,
+                    Kutu(altKat, "Minder", new Vector3(-ALT_GEN / 2f + gen * (j + 0.5f), ALT_Y - 0.2f,
                          z0 + derin * (i + 0.5f)), new Vector3(gen - 0.06f, 0.4f, derin - 0.06f), Minder(cs[(i + j) % cs.Length]));
         }
 
@@ -881,7 +881,7 @@ namespace ObneRex
             // k starts at 5n and counts through both sides, so board and balloon colours shift per
             // level. A five-module level has 12 boards a side, so the k ranges of neighbouring
             // levels overlap.
-            int toplam = n * 5;
+            int sayac = n * 5;
             for (int s = -1; s <= 1; s += 2)
             {
                 // A leftover under 0.5 m gets no board.
@@ -891,7 +891,7 @@ namespace ObneRex
                     // 4, …, 104, and the last one is 8 m long.
                     float uz = Mathf.Min(GEN, z1 - z);
                     float zc = z + uz / 2f;
-                    int k = toplam++;
+                    int k = sayac++;
                     Color renk = REKLAM_RENK[k % REKLAM_RENK.Length];
                     var g = new GameObject("Reklam").transform;
                     g.SetParent(kok, false);
@@ -937,16 +937,16 @@ namespace ObneRex
                         sus.hiz = 1.1f + (k % 3) * 0.15f;
                     }
                 }
-                var dy = new GameObject("ReklamDuvar") { layer = 2 };
-                dy.transform.SetParent(kok, false);
+                var duvar = new GameObject("ReklamDuvar") { layer = 2 };
+                duvar.transform.SetParent(kok, false);
                 // Invisible wall at 9.9, just behind the boards at 9.7, along the whole level.
-                dy.transform.localPosition = new Vector3(s * 9.9f, 1f, (z0 + z1) / 2f);
-                dy.AddComponent<BoxCollider>().size = new Vector3(0.3f, 8f, z1 - z0);
+                duvar.transform.localPosition = new Vector3(s * 9.9f, 1f, (z0 + z1) / 2f);
+                duvar.AddComponent<BoxCollider>().size = new Vector3(0.3f, 8f, z1 - z0);
             }
         }
 
         // Dönüşümlü: logo + web adresi / oyun adı + sloganı
-        void PanoIcerik(Transform g, int s, float uz, float H, int i, Color rk)
+        void PanoIcerik(Transform g, int s, float uz, float h, int i, Color rk)
         {
             // Panonun parkura bakan yüzü
             Transform u = new GameObject("PanoYuz").transform;
@@ -964,16 +964,16 @@ namespace ObneRex
             var oyunlar = ReklamPano.OYUNLAR;
             // Every fifth board (k % 5 == 4) and every board shorter than 7.5 m shows the logo
             // variant.
-            bool altKat = i % 5 == 4;
+            bool logolu = i % 5 == 4;
             // Dar panolarda ve her beşinci panoda logo + web adresi
-            if (altKat || uz < 7.5f)
+            if (logolu || uz < 7.5f)
             {
                 if (uz < 3.4f) return;   // too short for the logo and the text
-                ReklamPano.Logo(u, new Vector3(-uz * 0.5f + 1.5f, H * 0.58f, -0.02f), 1.6f, 0.25f);
-                var ad = Mathf.Min(0.11f, (uz - 3.4f) / (12 * 4.4f));
+                ReklamPano.Logo(u, new Vector3(-uz * 0.5f + 1.5f, h * 0.58f, -0.02f), 1.6f, 0.25f);
+                var adBoy = Mathf.Min(0.11f, (uz - 3.4f) / (12 * 4.4f));
                 var altMetin = "obnerex.com";
-                PanoYazi(u, "KK GAME LAB", new Vector3(0.8f, H * 0.68f, 0f), ad, renk2, renk);
-                PanoYazi(u, altMetin, new Vector3(0.8f, H * 0.4f, 0f), Mathf.Min(0.065f, (uz - 3.4f) / (altMetin.Length * 4.6f)), accent, renk);
+                PanoYazi(u, "KK GAME LAB", new Vector3(0.8f, h * 0.68f, 0f), adBoy, renk2, renk);
+                PanoYazi(u, altMetin, new Vector3(0.8f, h * 0.4f, 0f), Mathf.Min(0.065f, (uz - 3.4f) / (altMetin.Length * 4.6f)), accent, renk);
             }
             else
             {
@@ -982,7 +982,7 @@ namespace ObneRex
                 // Oyun çizimi panonun solunda
                 Transform cz = new GameObject("Cizim").transform;
                 cz.SetParent(u, false);
-                cz.localPosition = new Vector3(-uz * 0.5f + 1.7f, H * 0.55f, -0.45f);
+                cz.localPosition = new Vector3(-uz * 0.5f + 1.7f, h * 0.55f, -0.45f);
                 ReklamPano.Cizim(cz, pano[2], i);
                 // Oyun adı ve sloganı hafifçe sallanıyor
                 float mid = 1f;
@@ -995,10 +995,10 @@ namespace ObneRex
                 yukA.localPosition = new Vector3(mid, 0f, 0f);
                 var sad = yukA.gameObject.AddComponent<Susleme>();
                 sad.yukseklik = 0.05f; sad.aci = 1.5f; sad.hiz = 1.6f; sad.faz = i * 1.3f;
-                PanoYazi(yukA, pano[0], new Vector3(0f, H * 0.75f, 0f), cs, renk2, renk);
-                PanoYazi(yukA, pano[1], new Vector3(0f, H * 0.5f, 0f), cs, accent, renk);
-                ReklamPano.Logo(u, new Vector3(mid - 1.35f, H * 0.22f, -0.02f), 0.42f, 0.25f);
-                PanoYazi(u, "obnerex.com", new Vector3(mid + 0.35f, H * 0.22f, 0f), 0.04f, renk2, renk);
+                PanoYazi(yukA, pano[0], new Vector3(0f, h * 0.75f, 0f), cs, renk2, renk);
+                PanoYazi(yukA, pano[1], new Vector3(0f, h * 0.5f, 0f), cs, accent, renk);
+                ReklamPano.Logo(u, new Vector3(mid - 1.35f, h * 0.22f, -0.02f), 0.42f, 0.25f);
+                PanoYazi(u, "obnerex.com", new Vector3(mid + 0.35f, h * 0.22f, 0f), 0.04f, renk2, renk);
             }
         }
 
@@ -1017,9 +1017,9 @@ namespace ObneRex
             {
                 float z = z0 + 3f + i * 6f;
                 // Chosen 50/50 for each beam, not alternating.
-                bool zIpla = (i + rnd.Next(2)) % 2 == 0;
+                bool zipla = (i + rnd.Next(2)) % 2 == 0;
                 // Zıpla = alçak ışın, Kay = yüksek ışın
-                float ledY = zIpla ? 0.4f : 1.35f;
+                float ledY = zipla ? 0.4f : 1.35f;
                 for (int s = -1; s <= 1; s += 2)
                 {
                     Kutu(kok, "LazerDirek", new Vector3(s * 4.7f, 1f, z),
@@ -1027,8 +1027,8 @@ namespace ObneRex
                     Kutu(kok, "Goz", new Vector3(s * 4.53f, ledY, z), new Vector3(0.06f, 0.14f, 0.14f),
                         Neon(ledRenk, 4f), false);
                 }
-                var lIsim = Yazi(kok, zIpla ? "ZIPLA" : "KAY", new Vector3(0f, 0.012f, z - 1.6f), 0.07f, new Color(1f, 0.85f, 0.15f));
-                lIsim.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
+                var isaret = Yazi(kok, zipla ? "ZIPLA" : "KAY", new Vector3(0f, 0.012f, z - 1.6f), 0.07f, new Color(1f, 0.85f, 0.15f));
+                isaret.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
 
                 // A y scale of 4.5 gives a 9 m beam, turned to lie along x.
                 var isin = Malzeme.Sekil(PrimitiveType.Cylinder, "Isin", kok, new Vector3(0, ledY, z),
@@ -1041,9 +1041,9 @@ namespace ObneRex
                 bc.isTrigger = true;
                 bc.size = new Vector3(9f, 0.25f, 0.25f);
                 // Lazere değen oyuncu sabit yönde geri itilip kısa süre bayılıyor
-                var lIcimsel = tetik.AddComponent<Engel>();
-                lIcimsel.itme = 7f; lIcimsel.yukari = 3f; lIcimsel.hareketYonunde = false;
-                lIcimsel.sabitYon = Vector3.back; lIcimsel.bayginlik = 0.9f;
+                var engel = tetik.AddComponent<Engel>();
+                engel.itme = 7f; engel.yukari = 3f; engel.hareketYonunde = false;
+                engel.sabitYon = Vector3.back; engel.bayginlik = 0.9f;
                 var isik = new GameObject("LazerIsik");
                 isik.transform.SetParent(tetik.transform, false);
                 var li = isik.AddComponent<Light>();
@@ -1123,15 +1123,15 @@ namespace ObneRex
             Zemin(z0, 1.5f, false);
             Zemin(z0 + MODUL - 1.5f, 1.5f, false);
             Material m = Celik;
-            float npcIkinci = 15f;
+            float havuzBoy = 15f;
             // 15 m pool from z0+1.5 to z0+16.5.
-            Bosluk(z0 + 1.5f, npcIkinci, true);
+            Bosluk(z0 + 1.5f, havuzBoy, true);
             Merdivenler(z0 + MODUL - 2f);
             // Su yüzeyi parıltısı için taban ışığı
-            var susIsik = new GameObject("SuIsik");
-            susIsik.transform.SetParent(kok, false);
-            susIsik.transform.localPosition = new Vector3(0, ALT_Y + 0.6f, z0 + 9f);
-            var isik = susIsik.AddComponent<Light>();
+            var suIsik = new GameObject("SuIsik");
+            suIsik.transform.SetParent(kok, false);
+            suIsik.transform.localPosition = new Vector3(0, ALT_Y + 0.6f, z0 + 9f);
+            var isik = suIsik.AddComponent<Light>();
             isik.type = LightType.Point; isik.color = new Color(0.3f, 0.7f, 1f); isik.range = GEN;
             isik.intensity = 3f; isik.shadows = LightShadows.None;
             Material karo = Minder(tema.ikinci);
@@ -1191,7 +1191,7 @@ namespace ObneRex
             Zemin(z0 + MODUL - 2f, 2f, false);
             Bosluk(z0 + 2f, MODUL - 4f);
             Merdivenler(z0 + MODUL - 2f);
-            Material m = Celik, g = Minder(tema.ikinci);
+            Material m = Celik, minder = Minder(tema.ikinci);
             for (int i = 0; i < 3; i++)
             {
                 // Centres at +4.33, +9.0 and +13.67, each 4.5 deep, about 0.17 m apart.
@@ -1201,9 +1201,9 @@ namespace ObneRex
                 var t = new GameObject("Tahterevalli");
                 t.transform.SetParent(kok, false);
                 t.transform.localPosition = new Vector3(0, -0.35f, z);
-                var kok2 = Kutu(t.transform, "Kopru", Vector3.zero, new Vector3(4.6f, 0.4f, 4.5f), g);
+                var kopru = Kutu(t.transform, "Kopru", Vector3.zero, new Vector3(4.6f, 0.4f, 4.5f), minder);
                 for (int s = -1; s <= 1; s += 2)
-                    UyariSerit(kok2.transform, new Vector3(s * 0.47f, 0.51f, 0f), 1f, true, 0.05f, 0.02f, 7);
+                    UyariSerit(kopru.transform, new Vector3(s * 0.47f, 0.51f, 0f), 1f, true, 0.05f, 0.02f, 7);
                 Malzeme.Sekil(PrimitiveType.Cylinder, "Eksen", t.transform, new Vector3(0, -0.3f, 0),
                     new Vector3(0.35f, 2.2f, 0.35f), m, false).transform.localRotation = Quaternion.Euler(90f, 0, 0);
                 t.AddComponent<Rigidbody>();
@@ -1216,7 +1216,7 @@ namespace ObneRex
                 h.faz = i * 1.9f;
                 // The carrier sits on the plank, while the rigidbody and motion sit on the pivot
                 // parent.
-                kok2.AddComponent<TasiyiciZemin>();
+                kopru.AddComponent<TasiyiciZemin>();
             }
         }
 
@@ -1308,12 +1308,12 @@ namespace ObneRex
                     Boyali(new Color(0.95f, 0.68f, 0.1f)), false);
             }
             // Bandın akış yönünü gösteren oklar
-            for (int ok_ = 0; ok_ < 4; ok_++)
+            for (int ok = 0; ok < 4; ok++)
             {
                 // Two bars at ±35° form a chevron.
-                Kutu(kok, "Ok", new Vector3(OkX(ok_), 0.05f, z0 + 3f + ok_ * 4), new Vector3(0.9f, 0.02f, 0.18f), SariBoya, false)
+                Kutu(kok, "Ok", new Vector3(OkX(ok), 0.05f, z0 + 3f + ok * 4), new Vector3(0.9f, 0.02f, 0.18f), SariBoya, false)
                     .transform.localRotation = Quaternion.Euler(0, 35f, 0);
-                Kutu(kok, "Ok", new Vector3(OkX(ok_) + 0.62f, 0.05f, z0 + 3f + ok_ * 4), new Vector3(0.9f, 0.02f, 0.18f), SariBoya, false)
+                Kutu(kok, "Ok", new Vector3(OkX(ok) + 0.62f, 0.05f, z0 + 3f + ok * 4), new Vector3(0.9f, 0.02f, 0.18f), SariBoya, false)
                     .transform.localRotation = Quaternion.Euler(0, -35f, 0);
             }
             // Bandın üstünde engeller (zıplanacak)
@@ -1338,7 +1338,7 @@ namespace ObneRex
         {
             Material m = Celik;
             Material kirmizi = Minder(new Color(0.95f, 0.2f, 0.15f));
-            Material tahta = Minder(new Color(1f, 0.78f, 0.08f));
+            Material sari = Minder(new Color(1f, 0.78f, 0.08f));
             for (int i = 0; i < 3; i++)
             {
                 float z = z0 + 3.5f + i * 5.5f;
@@ -1363,7 +1363,7 @@ namespace ObneRex
                     Malzeme.Sekil(PrimitiveType.Cylinder, "Zincir", d.transform, new Vector3(0, -1.3f, 0),
                         new Vector3(0.05f, 1.3f, 0.05f), m, false);
                     var t = Malzeme.Sekil(PrimitiveType.Capsule, "Torba", d.transform, new Vector3(0, -3.6f, 0),
-                        new Vector3(0.95f, 1.15f, 0.95f), (j + i) % 2 == 0 ? kirmizi : tahta, true);
+                        new Vector3(0.95f, 1.15f, 0.95f), (j + i) % 2 == 0 ? kirmizi : sari, true);
                     Malzeme.Sekil(PrimitiveType.Cylinder, "TorbaBant", t.transform, new Vector3(0, 0.55f, 0),
                         new Vector3(1.02f, 0.05f, 1.02f), SariBoya, false);
                     var e = t.AddComponent<Engel>();
@@ -1463,10 +1463,10 @@ namespace ObneRex
         void Kutukler(float z0)
         {
             Material m = Celik;
-            var ug = new GameObject("KutukAtici");
-            ug.transform.SetParent(kok, false);
-            ug.transform.localPosition = new Vector3(0f, 0f, z0 + MODUL - 1.2f);
-            var at = ug.AddComponent<KutukAtici>();
+            var atici = new GameObject("KutukAtici");
+            atici.transform.SetParent(kok, false);
+            atici.transform.localPosition = new Vector3(0f, 0f, z0 + MODUL - 1.2f);
+            var at = atici.AddComponent<KutukAtici>();
             at.aralik = 2.8f / hk;
             at.hiz = 5.5f * hk;
             at.genislik = 9f;
@@ -1492,10 +1492,10 @@ namespace ObneRex
             Bosluk(z0 + 1.5f, MODUL - 3f);
             Merdivenler(z0 + MODUL - 2f);
             Material m = Malzeme.Doku("celik", new Color(0.78f, 0.78f, 0.8f), 1.2f, 0.85f);
-            float gen = MODUL - 3f;
+            float derinlik = MODUL - 3f;
             int satir = 5, sutun = 3;
             // 5 × 3 tiles of 3 × 3.33 m with 0.12 seams; tops are at y 0.
-            float derin = gen / satir, genis = GEN / sutun;
+            float derin = derinlik / satir, genis = GEN / sutun;
             for (int i = 0; i < satir; i++)
                 for (int j = 0; j < sutun; j++)
                 {
