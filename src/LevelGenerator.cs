@@ -638,15 +638,14 @@ namespace ObneRex
                 Malzeme.Sekil(PrimitiveType.Cylinder, "Ayak", kok, new Vector3(s * 4.6f, 2.05f, z0 + 8.5f),
                     new Vector3(0.2f, 0.85f, 0.2f), Celik, false);
             // "KAY" işareti platformun üstünde, rampaya dönük tarafta
-            Transform zyön = kok;
             // y 1.215 is just above the platform top at 1.2 (1.05 + 0.15). The text is then laid
             // flat by turning it 90° about x.
-            var isaret = Yazi(zyön, "KAY", new Vector3(0f, 1.215f, z0 + 6.9f),
+            var isaret = Yazi(kok, "KAY", new Vector3(0f, 1.215f, z0 + 6.9f),
                          0.11f, new Color(1f, 0.85f, 0.15f));
             isaret.name = "KayIsareti";
             isaret.transform.localRotation = Quaternion.Euler(90f, 0, 0);
             // Çubuğun ön yüzünde de küçük "KAY" yazısı
-            Yazi(zyön, "KAY", new Vector3(0f, 2.9f, z0 + 8.5f - 0.21f), 0.03f, new Color(1f, 0.95f, 0.6f));
+            Yazi(kok, "KAY", new Vector3(0f, 2.9f, z0 + 8.5f - 0.21f), 0.03f, new Color(1f, 0.95f, 0.6f));
         }
 
         void Cekicler(float z0)
@@ -1547,8 +1546,7 @@ namespace ObneRex
         void BuzUygula(Transform ust, bool acik)
         {
             Material buz = Malzeme.Doku("kaucuk", new Color(0.7f, 0.9f, 1.1f), 2f, 0.97f);
-            var rlar = ust.GetComponentsInChildren<MeshRenderer>();
-            foreach (var r in rlar)
+            foreach (var r in ust.GetComponentsInChildren<MeshRenderer>())
             {
                 // Only objects named "Zemin" change, that is, the boxes made by Zemin.
                 if (r.name != "Zemin") continue;
