@@ -59,7 +59,7 @@ namespace ObneRex
 
             // Only levels n-1 to n+2 are kept, clamped to 1..100. Level 1 keeps 1–3 and level 100
             // keeps 99–100.
-            int alt = Mathf.Max(1, n - 1), ust = Mathf.Min(100, n + 2);
+            int alt = Mathf.Max(1, n - 1), ust = Mathf.Min(GameManager.SON_SEVIYE, n + 2);
             var silinecek = new List<int>();
             // Keys are collected first because a Dictionary can't be changed while it is being
             // enumerated.
@@ -88,7 +88,7 @@ namespace ObneRex
             Baslangic = kurulu[n].Find("Baslangic");
             if (GameManager.I) GameManager.I.baslangic = Baslangic;
             if (Stadyum.I)
-                Stadyum.I.Uzunluk((Ofset(100) + hedef - 6f));
+                Stadyum.I.Uzunluk((Ofset(GameManager.SON_SEVIYE) + hedef - 6f));
         }
 
         public Transform Baslangic { get; private set; }
@@ -451,7 +451,7 @@ namespace ObneRex
             Kutu(g, "LED2", new Vector3(0, 7.2f, 0.16f), new Vector3(9.6f, 1.3f, 0.02f),
                  Malzeme.Isikli("LedYuz", new Color(0.05f, 0.12f, 0.35f), new Color(0.04f, 0.1f, 0.3f)), false);
             // Son seviyede (100) yazı "BİTİŞ"; önceki seviyelerde "CHECKPOINT"
-            bool son = kurulan >= 100;
+            bool son = kurulan >= GameManager.SON_SEVIYE;
             CiftYazi(g, son ? "BİTİŞ" : "CHECKPOINT", new Vector3(0, 7.2f, -0.19f), son ? 0.13f : 0.1f, son ? new Color(1f, 0.85f, 0.2f) : new Color(0.45f, 1f, 0.55f), 0.38f);
             // Bayrak + dama
             Material beyaz = Mat("Beyaz", new Color(0.9f, 0.9f, 0.9f), 0.4f, 0f), siyah = SiyahBoya;
