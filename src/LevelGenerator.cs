@@ -1102,7 +1102,7 @@ namespace ObneRex
             var tp = atici.AddComponent<TopAtici>();
             tp.aralik = 2.6f / hk;
             // Capped at 10. From level 86 on, 7·hk is above 10.
-            tp.hiz = Mathf.Min(7f * hk, GEN);
+            tp.hiz = Mathf.Min(7f * hk, 10f);
             // Balls end 0.5 m before the module start.
             tp.bitisZ = z0 - 0.5f;
             Kutu(kok, "Kapak", new Vector3(0, 3.5f, z0 + MODUL - 0.5f), new Vector3(GEN, 0.6f, 1f), m, false);
@@ -1131,7 +1131,7 @@ namespace ObneRex
             suIsik.transform.SetParent(kok, false);
             suIsik.transform.localPosition = new Vector3(0, ALT_Y + 0.6f, z0 + 9f);
             var isik = suIsik.AddComponent<Light>();
-            isik.type = LightType.Point; isik.color = new Color(0.3f, 0.7f, 1f); isik.range = GEN;
+            isik.type = LightType.Point; isik.color = new Color(0.3f, 0.7f, 1f); isik.range = 10f;
             isik.intensity = 3f; isik.shadows = LightShadows.None;
             Material karo = Minder(tema.ikinci);
             float d = z0 + 2.8f;
@@ -1419,7 +1419,7 @@ namespace ObneRex
                              Minder(k == 0 ? tema.vurgu : tema.ikinci));
                         UyariSerit(kanat.transform, new Vector3(0f, 0.45f, -0.51f), 1f, false, 0.08f, 0.02f, 4);
                         var e = kanat.AddComponent<Engel>();
-                        e.itme = GEN; e.yukari = 4f; e.bayginlik = 1.1f;
+                        e.itme = 10f; e.yukari = 4f; e.bayginlik = 1.1f;
                     }
                 }
             }
