@@ -124,7 +124,7 @@ namespace ObneRex
                     Malzeme.Sekil(PrimitiveType.Cube, "PistCizgi", p, new Vector3(s * (27.3f + s2 * 1.25f), SAHA_Y + 0.012f, 70), new Vector3(0.05f, 0.02f, 476), pistCizgi, false);
 
             // Yan duvarlar: kasa + LED serit + bant yazisi
-            Material rgKasa = Malzeme.Al("LedKasa", new Color(0.04f, 0.04f, 0.045f), 0.5f, 0.3f);
+            Material ledKasa = Malzeme.Al("LedKasa", new Color(0.04f, 0.04f, 0.045f), 0.5f, 0.3f);
             Color[] cizgiRenk = { new Color(1f, 0.42f, 0.08f), new Color(0.95f, 0.95f, 1f), new Color(1f, 0.75f, 0.15f), new Color(0.2f, 0.55f, 1f) };
             string[] yaziD = { "KAOS KOŞUCUSU", "KK GAME LAB" };
             for (int s = -1; s <= 1; s += 2)
@@ -136,7 +136,7 @@ namespace ObneRex
                     float z = -160 + k * 20 + 10;
                     // The right side is shifted one colour, so the two walls differ at the same z.
                     Color c = cizgiRenk[(tur + (s > 0 ? 1 : 0)) % cizgiRenk.Length];
-                    Malzeme.Sekil(PrimitiveType.Cube, "LedKasa", p, new Vector3(s * 34.2f, SAHA_Y + 0.55f, z), new Vector3(0.5f, 1.1f, 19.6f), rgKasa, false);
+                    Malzeme.Sekil(PrimitiveType.Cube, "LedKasa", p, new Vector3(s * 34.2f, SAHA_Y + 0.55f, z), new Vector3(0.5f, 1.1f, 19.6f), ledKasa, false);
                     Malzeme.Sekil(PrimitiveType.Cube, "LED", p, new Vector3(s * 33.93f, SAHA_Y + 0.58f, z), new Vector3(0.02f, 0.9f, 19.2f),
                         Malzeme.Isikli("LED", c * 0.25f, c * 0.55f), false);
                     Transform t = LevelGenerator.Yazi(p, yaziD[tur % 2 == 0 ? 0 : 1], new Vector3(s * 33.9f, SAHA_Y + 0.6f, z), 0.085f, Color.white).transform;
@@ -312,10 +312,10 @@ namespace ObneRex
                 for (int i = 0; i < 4; i++)
                 {
                     // Falls back to a generic fire particle system when PiroAlev returns null.
-                    ParticleSystem d2 = Efekt.PiroAlev(disko);
-                    if (d2 != null)
+                    ParticleSystem alev = Efekt.PiroAlev(disko);
+                    if (alev != null)
                     {
-                        atesler[i] = d2;
+                        atesler[i] = alev;
                     }
                     else
                     {
@@ -368,11 +368,11 @@ namespace ObneRex
             // --- ARENA OYUNCUYLA PERIYOT ADIMLARIYLA ILERLER ---
             if (PlayerController.I) {
                 // The arena snaps to the PERIYOT block that holds the player: z 300 gives 280.
-                float derece = Mathf.Floor(PlayerController.I.transform.position.z / PERIYOT) * PERIYOT;
+                float arenaZ = Mathf.Floor(PlayerController.I.transform.position.z / PERIYOT) * PERIYOT;
                 // Skips the move when the arena is already in place.
-                if (!Mathf.Approximately(transform.position.z, derece))
+                if (!Mathf.Approximately(transform.position.z, arenaZ))
                 {
-                    transform.position = new Vector3(transform.position.x, transform.position.y, derece);
+                    transform.position = new Vector3(transform.position.x, transform.position.y, arenaZ);
                     // Placed again because moving the parent also carries this child.
                     ucTribun.position = new Vector3(0, 0, sonZ + 34f);
                 }
