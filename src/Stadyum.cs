@@ -112,7 +112,7 @@ namespace ObneRex
                 Malzeme.Sekil(PrimitiveType.Cube, "Cizgi", p, new Vector3(s * 24f, SAHA_Y + 0.01f, 70), new Vector3(0.14f, 0.02f, 476), cizgi, false);
             // End lines every 140 match PERIYOT.
             for (int e = 0; e < 4; e++)
-                Malzeme.Sekil(PrimitiveType.Cube, "EnCizgi", p, new Vector3(0, SAHA_Y + 0.01f, -140f + e * 140f), new Vector3(48, 0.02f, 0.14f), cizgi, false);
+                Malzeme.Sekil(PrimitiveType.Cube, "EnCizgi", p, new Vector3(0, SAHA_Y + 0.01f, -PERIYOT + e * PERIYOT), new Vector3(48, 0.02f, 0.14f), cizgi, false);
 
             Material tartan = Malzeme.Doku("tartan", new Color(0.62f, 0.24f, 0.17f), 2.5f, 0.35f);
             for (int s = -1; s <= 1; s += 2)
@@ -416,10 +416,10 @@ namespace ObneRex
                 int poz = (coskulu || (k.a == 1 && k.esik < 0.2f)) ? 1 : 0;
                 float hiz = poz == 1 ? 10f : 9f * (0.8f + k.faz * 0.4f);
                 // faz shifts the start so neighbours are not in step; frames run 0 to 7.
-                int adim = (int)(zaman * hiz + k.faz * 8f) % 8;
-                // Row (v * 2 + poz) is 0..7 and column a * 8 + adim is 0..15. For v 3, poz 1, a 1
+                int adim = (int)(zaman * hiz + k.faz * KARE) % KARE;
+                // Row (v * 2 + poz) is 0..7 and column a * KARE + adim is 0..15. For v 3, poz 1, a 1
                 // and frame 7 the key is 127.
-                int anahtar = (k.v * 2 + poz) * SUTUN + k.a * 8 + adim;
+                int anahtar = (k.v * 2 + poz) * SUTUN + k.a * KARE + adim;
                 List<Matrix4x4> kovaListe;
                 if (!kova.TryGetValue(anahtar, out kovaListe))
                 {
