@@ -140,24 +140,24 @@ namespace ObneRex
                 { // ferris tekerleği + gondol
                     K(k, new Vector3(-0.42f, -0.45f, 0), new Vector3(0.1f, 1.7f, 0.1f), MOR, 16);
                     K(k, new Vector3(0.42f, -0.45f, 0), new Vector3(0.1f, 1.7f, 0.1f), MOR, -16);
-                    var case_ = G(k, new Vector3(0, 0.35f, -0.15f));
-                    H(case_).don = new Vector3(0, 0, 35);
-                    for (int i = 0; i < 4; i++) K(case_, Vector3.zero, new Vector3(0.06f, 2.2f, 0.06f), GUMUS, i * 45f);
+                    var cark = G(k, new Vector3(0, 0.35f, -0.15f));
+                    H(cark).don = new Vector3(0, 0, 35);
+                    for (int i = 0; i < 4; i++) K(cark, Vector3.zero, new Vector3(0.06f, 2.2f, 0.06f), GUMUS, i * 45f);
                     for (int i = 0; i < 16; i++)
                     {
                         float a = i * Mathf.PI / 8f;
                         // Each rim segment is turned by the same angle as its position, which
                         // keeps it tangent to the circle. Sixteen segments at 22.5° close the
                         // ring.
-                        K(case_, new Vector3(Mathf.Cos(a), Mathf.Sin(a), 0f) * 1.1f, new Vector3(0.1f, 0.44f, 0.08f), PEMBE, i * 22.5f);
+                        K(cark, new Vector3(Mathf.Cos(a), Mathf.Sin(a), 0f) * 1.1f, new Vector3(0.1f, 0.44f, 0.08f), PEMBE, i * 22.5f);
                     }
                     var renk = new[] { KIRMIZI, SARI, MAVI, YESIL, TURUNCU, MOR, PEMBE, CAM };
                     for (int i = 0; i < 8; i++)
                     {
                         float a = i * Mathf.PI / 4f;
-                        K(case_, new Vector3(Mathf.Cos(a), Mathf.Sin(a), -0.12f) * 1.1f, new Vector3(0.26f, 0.26f, 0.2f), renk[i]);
+                        K(cark, new Vector3(Mathf.Cos(a), Mathf.Sin(a), -0.12f) * 1.1f, new Vector3(0.26f, 0.26f, 0.2f), renk[i]);
                     }
-                    S(case_, new Vector3(0, 0, -0.1f), new Vector3(0.25f, 0.25f, 0.25f), SARI);
+                    S(cark, new Vector3(0, 0, -0.1f), new Vector3(0.25f, 0.25f, 0.25f), SARI);
                     break;
                 }
                 case "araba":
@@ -462,10 +462,10 @@ namespace ObneRex
                         K(c, new Vector3(0, 0, 0), new Vector3(0.03f, 1.28f, 0.66f), SARI, i * 22.5f);
                     // The stick and head lie along the 45° diagonal below the pivot. The swing is
                     // centred on the pivot, and it runs at the drum's bounce speed of 5.
-                    var k2 = G(k, new Vector3(0.85f, 0.75f, -0.5f));
-                    var h2 = H(k2); h2.sal = new Vector3(0, 0, 35); h2.salHiz = 5f;
-                    K(k2, new Vector3(-0.35f, -0.35f, 0), new Vector3(0.07f, 0.9f, 0.07f), KAHVE, -45);
-                    S(k2, new Vector3(-0.68f, -0.68f, 0), new Vector3(0.2f, 0.2f, 0.2f), BEYAZ);
+                    var tokmak = G(k, new Vector3(0.85f, 0.75f, -0.5f));
+                    var h2 = H(tokmak); h2.sal = new Vector3(0, 0, 35); h2.salHiz = 5f;
+                    K(tokmak, new Vector3(-0.35f, -0.35f, 0), new Vector3(0.07f, 0.9f, 0.07f), KAHVE, -45);
+                    S(tokmak, new Vector3(-0.68f, -0.68f, 0), new Vector3(0.2f, 0.2f, 0.2f), BEYAZ);
                     break;
                 }
                 case "kasa":
@@ -532,7 +532,7 @@ namespace ObneRex
             float area = 0;
             for (int i = 0; i < a.Count; i++)
             { var p = a[i]; var q = a[(i+1)%a.Count]; area += p.x*q.y - q.x*p.y; }
-            float y0 = Mathf.Sign(area);
+            float yon = Mathf.Sign(area);
             var tris = new System.Collections.Generic.List<int>();
             int guv = 0;
             // guv caps the loop at 500 passes so a polygon where no ear can be found cannot hang
@@ -546,7 +546,7 @@ namespace ObneRex
                     float cross = (B.x - A.x) * (C.y - A.y) - (B.y - A.y) * (C.x - A.x);
                     // A corner that is reflex or collinear relative to the polygon's winding
                     // cannot be an ear, so it is skipped.
-                    if (cross * y0 <= 0) continue;
+                    if (cross * yon <= 0) continue;
                     bool icerde = false;
                     // An ear is rejected if any remaining vertex lies inside it. That includes
                     // vertices lying exactly on its edges, because Icinde counts the boundary as
