@@ -163,7 +163,7 @@ namespace ObneRex
                 case "araba":
                 {
                     var g = G(k, new Vector3(0, -0.3f, 0));
-                    var gs = Sek(g, 0.04f, 4f);
+                    Sek(g, 0.04f, 4f);
                     Araba(g, KIRMIZI);
                     Baloncuk(k, 5, -1.1f, 1.1f, 0.45f, 1.1f);
                     break;
@@ -320,7 +320,7 @@ namespace ObneRex
                     K(b, new Vector3(0, 0.6f, 0), new Vector3(0.14f, 0.9f, 0.08f), KAHVE);
                     K(b, new Vector3(0, 1.08f, 0), new Vector3(0.22f, 0.12f, 0.1f), KAHVE, 30);
                     var e = G(k, new Vector3(0.65f, -0.5f, -0.1f));
-                    var s = Sek(e, 0.12f, 5f, 1f, true);
+                    Sek(e, 0.12f, 5f, 1f, true);
                     C(e, Vector3.zero, new Vector3(0.6f, 0.35f, 0.6f), new Color(0.8f, 0.5f, 0.25f));
                     C(e, new Vector3(0, 0.36f, 0), new Vector3(0.65f, 0.02f, 0.65f), new Color(0.95f, 0.9f, 0.8f));
                     C(e, new Vector3(0, -0.5f, 0), new Vector3(0.3f, 0.2f, 0.3f), new Color(0.8f, 0.5f, 0.25f));
@@ -403,7 +403,7 @@ namespace ObneRex
                 case "ox":
                 {
                     var c = G(k, new Vector3(-0.65f, 0f, -0.15f));
-                    var h = Sek(c, 0.3f, 2.4f, 0f, true);
+                    Sek(c, 0.3f, 2.4f, 0f, true);
                     for (int i = 0; i < 14; i++)
                     {
                         float a = i * Mathf.PI * 2f / 14f;
@@ -438,7 +438,7 @@ namespace ObneRex
                 case "gelin":
                 { // gelin arabası konvoyu
                     var ana = G(k, new Vector3(0f, -0.45f, 0));
-                    var gs = Sek(ana, 0.04f, 4f);
+                    Sek(ana, 0.04f, 4f);
                     Araba(ana, BEYAZ);
                     K(ana, new Vector3(0.5f, 0.02f, -0.42f), new Vector3(0.35f, 0.2f, 0.04f), KIRMIZI, 30);
                     K(ana, new Vector3(0.5f, 0.02f, -0.42f), new Vector3(0.35f, 0.2f, 0.04f), KIRMIZI, -30);
@@ -471,7 +471,7 @@ namespace ObneRex
                 case "kasa":
                 {
                     var c = G(k, new Vector3(0f, -0.5f, -0.1f));
-                    var h = Sek(c, 0.08f, 2f);
+                    Sek(c, 0.08f, 2f);
                     K(c, Vector3.zero, new Vector3(1.4f, 0.8f, 0.8f), MOR);
                     K(c, new Vector3(0, 0, -0.41f), new Vector3(1.45f, 0.12f, 0.02f), ALTIN);
                     K(c, new Vector3(0, 0, -0.41f), new Vector3(0.12f, 0.85f, 0.02f), ALTIN);
