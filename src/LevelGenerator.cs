@@ -621,7 +621,7 @@ namespace ObneRex
             Kutu(kok, "Rampa", new Vector3(0f, 0.55f, z0 + 3.5f), new Vector3(9f, 0.3f, 5.2f), m)
                 .transform.localRotation = Quaternion.Euler(-13f, 0, 0);
             // Platform (sabit yükseklik)
-            var platform = Kutu(kok, "Ust", new Vector3(0f, 1.05f, z0 + 8.5f), new Vector3(9f, 0.3f, 5f), m);
+            Kutu(kok, "Ust", new Vector3(0f, 1.05f, z0 + 8.5f), new Vector3(9f, 0.3f, 5f), m);
             // Aşağı rampa
             Kutu(kok, "Inis", new Vector3(0f, 0.55f, z0 + 13.4f), new Vector3(9f, 0.3f, 5f), m)
                 .transform.localRotation = Quaternion.Euler(13f, 0, 0);
