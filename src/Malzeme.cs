@@ -29,14 +29,14 @@ namespace ObneRex
         {
             // Float parts use default formatting, so 0.35 and 0.350001 make different keys and
             // different materials.
-            string yedekAd = ad + "|" + ColorUtility.ToHtmlStringRGBA(renk) + "|"
+            string anahtar = ad + "|" + ColorUtility.ToHtmlStringRGBA(renk) + "|"
                              + parlaklik + "|" + metal;
-            if (onbellek.TryGetValue(yedekAd, out Material yedek) && yedek)
+            if (onbellek.TryGetValue(anahtar, out Material yedek) && yedek)
                 return yedek;
 
-            Material kopya = Resources.Load<Material>("Malzeme/LitIsikli");
-            yedek = kopya
-                 ? new Material(kopya)
+            Material kaynak = Resources.Load<Material>("Malzeme/LitIsikli");
+            yedek = kaynak
+                 ? new Material(kaynak)
                  : new Material(Shader.Find("Universal Render Pipeline/Lit"));
             yedek.name = ad;
             yedek.SetColor("_BaseColor", renk);
@@ -46,7 +46,7 @@ namespace ObneRex
             // colour.
             yedek.EnableKeyword("_EMISSION");
             yedek.SetColor("_EmissionColor", Color.black);
-            onbellek[yedekAd] = yedek;
+            onbellek[anahtar] = yedek;
             return yedek;
         }
 
@@ -57,16 +57,16 @@ namespace ObneRex
             // Light channels are rounded to two decimals, so lights closer than 0.01 share one
             // material. Alpha is not part of the key, and the "I|" prefix keeps these keys apart
             // from Al's.
-            string yedekAd = "I|" + ad + "|" + ColorUtility.ToHtmlStringRGBA(renk)
+            string anahtar = "I|" + ad + "|" + ColorUtility.ToHtmlStringRGBA(renk)
                              + "|" + isik.r.ToString("0.00") + ","
                                    + isik.g.ToString("0.00") + ","
                                    + isik.b.ToString("0.00");
-            if (onbellek.TryGetValue(yedekAd, out Material yedek) && yedek)
+            if (onbellek.TryGetValue(anahtar, out Material yedek) && yedek)
                 return yedek;
             // Copies the cached base so the emission change does not reach every user of Al's
             // material.
             Material m = new Material(Al(ad, renk, 0.35f, 0f));
-            onbellek[yedekAd] = m;
+            onbellek[anahtar] = m;
             m.EnableKeyword("_EMISSION");
             m.globalIlluminationFlags = MaterialGlobalIlluminationFlags.RealtimeEmissive;
             m.SetColor("_EmissionColor", isik);
@@ -76,8 +76,8 @@ namespace ObneRex
         /// <summary>Dokulu malzeme — ölçek tekrar sayısı dünya metresiyle aynı olacak şekilde ayarlanır.</summary>
         public static Material Doku(string ad, Color renk, float metre = 2f, float puruz = 1f)
         {
-            string yedekAd = "D|" + ad + "|" + ColorUtility.ToHtmlStringRGBA(renk) + "|" + metre + "|" + puruz;
-            if (onbellek.TryGetValue(yedekAd, out Material yedek) && yedek) return yedek;
+            string anahtar = "D|" + ad + "|" + ColorUtility.ToHtmlStringRGBA(renk) + "|" + metre + "|" + puruz;
+            if (onbellek.TryGetValue(anahtar, out Material yedek) && yedek) return yedek;
 
             Material dokulu = Resources.Load<Material>($"Malzeme/PH_{ad}");
             // Without a PH_ asset this falls back to Al with smoothness 0.4, cached only under
@@ -91,7 +91,7 @@ namespace ObneRex
             // Tiling is 1/metre. metre = 2 gives 0.5, and with Kup's UVs in metres the texture
             // repeats every 2 m. metre must be non-zero.
             m.SetTextureScale("_BaseMap", Vector2.one / metre);
-            onbellek[yedekAd] = m;
+            onbellek[anahtar] = m;
             return m;
         }
 
