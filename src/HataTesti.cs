@@ -49,10 +49,10 @@ namespace ObneRex
             // Only Error, Assert and Exception get through. Ordinary logs and warnings never reach
             // the report.
             if (t == LogType.Log || t == LogType.Warning) return;
-            string a = t.ToString() + m;
+            string anahtar = t.ToString() + m;
             // The stack trace is not part of the key, so one message raised from different call
             // sites is counted once.
-            if (!gorulen.Add(a)) return;
+            if (!gorulen.Add(anahtar)) return;
             Hata(t + ": " + m + "\n      " + (st ?? "").Replace("\n", "\n      ").TrimEnd());
         }
 
@@ -273,7 +273,7 @@ namespace ObneRex
             // ---------- TÜM seviyeler sırayla ----------
             asama = "seviyeler";
             // Every level from 1 to 100 is started in turn, with 0.35 s each before the checks.
-            for (int sv = 1; sv <= 100; sv++)
+            for (int sv = 1; sv <= GameManager.SON_SEVIYE; sv++)
             {
                 asama = "seviye " + sv;
                 gm.SeviyeBasla(sv);
@@ -418,10 +418,10 @@ namespace ObneRex
                 if (BombController.I && !BombController.I.Elde) hedef = BombController.I.transform.position;
                 // A low ray at 0.35 and a high ray at 1.5, each reaching 1.8 ahead. Hits on the
                 // player's own colliders do not count.
-                bool gOn = Physics.Raycast(ayak + Vector3.up * 0.35f, Vector3.forward, out var hg, 1.8f, ~0, QueryTriggerInteraction.Ignore)
-                    && !hg.collider.GetComponentInParent<PlayerController>();
-                bool bOn = Physics.Raycast(ayak + Vector3.up * 1.5f, Vector3.forward, out var hb, 1.8f, ~0, QueryTriggerInteraction.Ignore)
-                    && !hb.collider.GetComponentInParent<PlayerController>();
+                bool altEngel = Physics.Raycast(ayak + Vector3.up * 0.35f, Vector3.forward, out var altHit, 1.8f, ~0, QueryTriggerInteraction.Ignore)
+                    && !altHit.collider.GetComponentInParent<PlayerController>();
+                bool ustEngel = Physics.Raycast(ayak + Vector3.up * 1.5f, Vector3.forward, out var ustHit, 1.8f, ~0, QueryTriggerInteraction.Ignore)
+                    && !ustHit.collider.GetComponentInParent<PlayerController>();
                 // önde boşluk mu (uçurum)
                 bool bosluk = !Physics.Raycast(ayak + Vector3.up * 0.5f + Vector3.forward * 0.9f, Vector3.down, 2.5f, ~0, QueryTriggerInteraction.Ignore);
 
@@ -429,10 +429,10 @@ namespace ObneRex
                 // Low blocked and high clear means a jump. High blocked and low clear means a
                 // slide. A gap ahead means a jump, but only when Yerde. Cooldowns are 0.5 and 0.8
                 // s.
-                if (gOn && !bOn && zipZaman <= 0f) { pi.zorlaZipla = true; zipZaman = 0.5f; }
-                else if (!gOn && bOn && zipZaman <= 0f) { pi.zorlaKay = true; zipZaman = 0.8f; }
+                if (altEngel && !ustEngel && zipZaman <= 0f) { pi.zorlaZipla = true; zipZaman = 0.5f; }
+                else if (!altEngel && ustEngel && zipZaman <= 0f) { pi.zorlaKay = true; zipZaman = 0.8f; }
                 else if (bosluk && zipZaman <= 0f && p.Yerde) { pi.zorlaZipla = true; zipZaman = 0.5f; }
-                else if (gOn && bOn)
+                else if (altEngel && ustEngel)
                 {
                     // ikisi de dolu: EN UZAK yön.
                     float best = 0f, bx = ayak.x;
@@ -451,7 +451,7 @@ namespace ObneRex
                 if (BombController.I && BombController.I.Elde) hedef.x = Mathf.Clamp(xHedef, -4f, 4f);
                 // With a clear path and the player on target, the lane drifts back to 0 at 1 unit
                 // per second.
-                if (!gOn && !bOn && Mathf.Abs(ayak.x - xHedef) < 0.3f) xHedef = Mathf.MoveTowards(xHedef, 0f, Time.deltaTime);
+                if (!altEngel && !ustEngel && Mathf.Abs(ayak.x - xHedef) < 0.3f) xHedef = Mathf.MoveTowards(xHedef, 0f, Time.deltaTime);
 
                 Vector3 f = hedef - ayak; f.y = 0;
                 // Prevents normalizing a zero vector.
@@ -461,10 +461,10 @@ namespace ObneRex
                 {
                     // Makes the input relative to the camera: y follows the flattened camera
                     // forward and x follows Cross(up, forward), which is the camera's right.
-                    Vector3 hx = Vector3.ProjectOnPlane(kam.transform.forward, Vector3.up).normalized;
-                    Vector3 hz = Vector3.Cross(Vector3.up, hx);
+                    Vector3 kamIleri = Vector3.ProjectOnPlane(kam.transform.forward, Vector3.up).normalized;
+                    Vector3 kamSag = Vector3.Cross(Vector3.up, kamIleri);
                     f.Normalize();
-                    var v = new Vector2(Vector3.Dot(f, hz), Vector3.Dot(f, hx));
+                    var v = new Vector2(Vector3.Dot(f, kamSag), Vector3.Dot(f, kamIleri));
                     // The input is negated while Sersem is set.
                     if (p.Sersem) v = -v;
                     pi.zorlaHareket = v;
