@@ -115,9 +115,9 @@ namespace ObneRex
                         float dx = sx * 6.4f - lp.x;
                         // the runner is steered sideways only while over 0.4 m off and still more
                         // than 5.5 m before the top.
-                        bool degil = Mathf.Abs(dx) > 0.4f && lp.z < ust.z - 5.5f;
+                        bool hizaliDegil = Mathf.Abs(dx) > 0.4f && lp.z < ust.z - 5.5f;
                         // ilerlerken saga sola titremesin: once X hizala, Z acilinca ilet
-                        inp.zorlaHareket = degil ? new Vector2(Mathf.Sign(dx), 0.15f) : new Vector2(Mathf.Clamp(dx, -0.5f, 0.5f), 1f);
+                        inp.zorlaHareket = hizaliDegil ? new Vector2(Mathf.Sign(dx), 0.15f) : new Vector2(Mathf.Clamp(dx, -0.5f, 0.5f), 1f);
                         yield return null;
                     }
                     // forced input must be cleared, or the player keeps moving after the try.
@@ -204,9 +204,9 @@ namespace ObneRex
             {
                 if (h.tur != HareketTuru.Pres) continue;
                 float yarim = h.transform.localScale.y / 2f;
-                float cap = h.transform.localScale.z;
+                float derinlik = h.transform.localScale.z;
                 int ornek = 500;
-                int enUzun = 0, kisa = 0;
+                int enUzun = 0, acik = 0;
                 for (int i = 0; i < ornek * 2; i++)
                 {
                     float t = (i % ornek) / (float)ornek;
@@ -214,8 +214,8 @@ namespace ObneRex
                     // the curve is sampled over two cycles so an open stretch that wraps from the
                     // end of one cycle into the next counts as one run. Capping at ornek keeps a
                     // press that never closes at exactly one full cycle.
-                    if (alt > KAYARKEN + 1f) { kisa++; enUzun = Mathf.Max(enUzun, Mathf.Min(kisa, ornek)); }
-                    else kisa = 0;
+                    if (alt > KAYARKEN + 1f) { acik++; enUzun = Mathf.Max(enUzun, Mathf.Min(acik, ornek)); }
+                    else acik = 0;
                 }
                 // here hiz is cycles per second, so one cycle lasts 1 / hiz seconds.
                 float dongu = 1f / Mathf.Max(0.01f, h.hiz);
@@ -223,15 +223,15 @@ namespace ObneRex
                 float saniye = (float)enUzun / ornek * dongu;
                 // the runner must cover the press depth plus CAP plus 0.3 m, with 0.35 sn of
                 // reaction. With depth 2 and kosu 10 that is 0.644 sn.
-                float gerekli = (cap + CAP + 0.3f) / kosu + 0.35f;
+                float gerekli = (derinlik + CAP + 0.3f) / kosu + 0.35f;
                 enDar = Mathf.Min(enDar, saniye);
                 if (saniye < gerekli) Hata(s, "pres penceresi " + saniye.ToString("0.00") + " sn < gerekli " + gerekli.ToString("0.00"));
                 else if (saniye < gerekli * 1.15f) Zor(s, "pres penceresi " + saniye.ToString("0.00") + " sn");
-                int ayni = Mathf.RoundToInt(h.Bas.z);
+                int z = Mathf.RoundToInt(h.Bas.z);
                 // presses whose z rounds to the same metre count once. The added wait is half the
                 // closed time, (dongu - saniye) / 2; with dongu 2 sn and saniye 1 sn that is 0.5
                 // sn.
-                if (goruldu.Add(ayni)) fazla += (1f - saniye / dongu) * dongu * 0.5f; // bekleyis, tahminin yarisi
+                if (goruldu.Add(z)) fazla += (1f - saniye / dongu) * dongu * 0.5f; // bekleyis, tahminin yarisi
             }
             if (enDar < 99f) s.Append(" pres " + enDar.ToString("0.00") + "sn");
             return fazla;
@@ -266,27 +266,27 @@ namespace ObneRex
                 {
                     // one period of the sine in Ust, 2 pi / hiz, split into 120 moments. Every
                     // piston in the column is sampled with the first one's hiz.
-                    float faz = i / (float)ornek * Mathf.PI * 2f / Mathf.Max(0.01f, hiz);
-                    float dolu = 999f, tepe = -999f;
+                    float t = i / (float)ornek * Mathf.PI * 2f / Mathf.Max(0.01f, hiz);
+                    float minZ = 999f, maxZ = -999f;
                     foreach (var h in k)
                     {
-                        dolu = Mathf.Min(dolu, h.Bas.z);
-                        tepe = Mathf.Max(tepe, h.Bas.z);
+                        minZ = Mathf.Min(minZ, h.Bas.z);
+                        maxZ = Mathf.Max(maxZ, h.Bas.z);
                     }
                     foreach (var h in k)
                     {
-                        float a = Ust(h, faz);
+                        float ust = Ust(h, t);
                         // the front piston of a column is a step up from ground level 0. The back
                         // piston is a step back up to 0, so its negated top counts.
-                        if (Mathf.Abs(h.Bas.z - dolu) < 0.1f) enYuksek = Mathf.Max(enYuksek, a - 0f);
-                        if (Mathf.Abs(h.Bas.z - tepe) < 0.1f) enYuksek = Mathf.Max(enYuksek, -a);
+                        if (Mathf.Abs(h.Bas.z - minZ) < 0.1f) enYuksek = Mathf.Max(enYuksek, ust - 0f);
+                        if (Mathf.Abs(h.Bas.z - maxZ) < 0.1f) enYuksek = Mathf.Max(enYuksek, -ust);
                         foreach (var g in k)
                         {
                             float dz = Mathf.Abs(h.Bas.z - g.Bas.z), dx = Mathf.Abs(h.Bas.x - g.Bas.x);
                             // only neighbours in line on one axis and under 3 m apart count. The
                             // value is the rise from h's top to g's top at the same moment.
                             if ((dz > 0.1f && dz < 3f && dx < 0.1f) || (dx > 0.1f && dx < 3f && dz < 0.1f))
-                                enYuksek = Mathf.Max(enYuksek, Ust(g, faz) - a); // komsu piston
+                                enYuksek = Mathf.Max(enYuksek, Ust(g, t) - ust); // komsu piston
                         }
                     }
                 }
@@ -299,8 +299,8 @@ namespace ObneRex
         static float Ust(Hareket h, float t)
         {
             // top face: centre height plus half the scale plus the sine offset at time t.
-            float sx = h.transform.localScale.y / 2f;
-            return h.Bas.y + sx + h.mesafe.y * Mathf.Sin(h.faz + h.hiz * t);
+            float yarim = h.transform.localScale.y / 2f;
+            return h.Bas.y + yarim + h.mesafe.y * Mathf.Sin(h.faz + h.hiz * t);
         }
 
         // pervane yapraklarinin donerken taradigi alan; ayni z'deki pervaneler birlikte olculur
@@ -336,12 +336,12 @@ namespace ObneRex
                                 // x and z at the box's two faces, y at five levels: 2 x 5 x 2 = 20
                                 // points. These are rotated about the blade centre every 3
                                 // degrees, a full turn.
-                                var kohne = c.center + Vector3.Scale(c.size, new Vector3(ix - .5f, iy / 4f - .5f, iz - .5f));
-                                var dunya = merkez + r * (c.transform.TransformPoint(kohne) - merkez);
-                                var y = Yerel(kok, dunya);
-                                if (y.y >= KAYARKEN + 1f) continue; // oyuncunun ustunde kalan kisim engel degil
-                                enK = Mathf.Min(enK, y.x);
-                                enB = Mathf.Max(enB, y.x);
+                                var kose = c.center + Vector3.Scale(c.size, new Vector3(ix - .5f, iy / 4f - .5f, iz - .5f));
+                                var dunya = merkez + r * (c.transform.TransformPoint(kose) - merkez);
+                                var lp = Yerel(kok, dunya);
+                                if (lp.y >= KAYARKEN + 1f) continue; // oyuncunun ustunde kalan kisim engel degil
+                                enK = Mathf.Min(enK, lp.x);
+                                enB = Mathf.Max(enB, lp.x);
                             }
                         }
                         // a collider adds a blocked x range only if some swept point came below
@@ -381,7 +381,7 @@ namespace ObneRex
             int mask = ~(1 << 2); // Ignore Raycast katmani haric
             float cukurBas = float.NaN;   // no gap open; the scan starts at negative z
             float hiz = kosu;
-            float sureyi = hiz * Thava; // oyuncu ziplayip ne kadar gidebiliyor
+            float ziplamaMenzili = hiz * Thava; // oyuncu ziplayip ne kadar gidebiliyor
             var tr = kok.GetComponentsInChildren<Trambolin>();
             // a row every 0.25 m counts as ground if any ray from 4 m down, 6 m long, hits above
             // -1 local. Triggers count as ground.
@@ -424,7 +424,7 @@ namespace ObneRex
                     {
                         if (cukur > menzil) Zor(s, "trambolin cukuru " + cukur.ToString("0.0") + " m > menzil " + menzil.ToString("0.0"));
                     }
-                    else if (cukur > sureyi - 0.5f)
+                    else if (cukur > ziplamaMenzili - 0.5f)
                         Zor(s, "bosluk " + cukur.ToString("0.0") + " m (z " + cukurBas.ToString("0")
                             + "): ziplanmaz, alt kattan gecilir");
                 }
@@ -460,13 +460,13 @@ namespace ObneRex
 
         static void Duvarlar(Transform kok, StringBuilder s, float uzun)
         {
-            int a = ~(1 << 2);
+            int mask = ~(1 << 2);
             for (float z = -5f; z <= uzun - 7f; z += 0.25f)
             {
                 // half extents. The full lane width is covered between 0.15 m and 1.75 m above the
                 // floor, in a 0.25 m slice that matches the step.
                 var kutu = new Vector3(KENAR, 0.8f, 0.125f);
-                var e = Physics.OverlapBox(kok.TransformPoint(new Vector3(0f, 0.95f, z)), kutu, kok.rotation, a, QueryTriggerInteraction.Ignore);
+                var e = Physics.OverlapBox(kok.TransformPoint(new Vector3(0f, 0.95f, z)), kutu, kok.rotation, mask, QueryTriggerInteraction.Ignore);
                 var dolu = new List<Vector2>();
                 foreach (var c in e)
                 {
@@ -477,12 +477,12 @@ namespace ObneRex
                         continue;
                     var rb = c.attachedRigidbody;
                     if (rb != null && !rb.isKinematic) continue; // mermer gibi yuvarlanma cisimleri engel degil
-                    var l = Yerel(kok, c.bounds.min);
-                    var x = Yerel(kok, c.bounds.max);
+                    var alt = Yerel(kok, c.bounds.min);
+                    var ust = Yerel(kok, c.bounds.max);
                     // anything whose top stays below H - 0.3 can be jumped, so it is not a wall.
-                    if (Mathf.Max(l.y, x.y) < H - 0.3f) continue; // ustunden ziplanir
+                    if (Mathf.Max(alt.y, ust.y) < H - 0.3f) continue; // ustunden ziplanir
                     dolu.Add(new Vector2(
-                        Mathf.Min(l.x, x.x), Mathf.Max(l.x, x.x)));
+                        Mathf.Min(alt.x, ust.x), Mathf.Max(alt.x, ust.x)));
                 }
                 if (dolu.Count == 0) continue;
                 float serit = EnGenisBos(dolu);
@@ -499,13 +499,13 @@ namespace ObneRex
                 var col = t.GetComponent<Collider>();
                 float alt = Yerel(kok, col.bounds.min).y;
                 // cubugun onunde yere bak
-                float aziz = 0f;
+                float zeminY = 0f;
                 // the ray starts just under the bar, 0.6 m before it. If it misses, the floor is
                 // taken as 0.
                 if (Physics.Raycast(kok.TransformPoint(new Vector3(-2f, alt - 0.05f, t.localPosition.z - 0.6f)),
                     Vector3.down, out var h, 4f, ~(1 << 2), QueryTriggerInteraction.Collide))
-                    aziz = Yerel(kok, h.point).y;
-                float bosluk = alt - aziz;
+                    zeminY = Yerel(kok, h.point).y;
+                float bosluk = alt - zeminY;
                 s.Append(" cubuk alti " + bosluk.ToString("0.00") + "m");
                 if (bosluk < 1.0f) Hata(s, "cubuk alti " + bosluk.ToString("0.00") + " m, kayarak da gecilmez");
                 else if (bosluk < AYAKTA + 0.05f && kok.Find("KayIsareti") == null && !IsaretVar(kok))
