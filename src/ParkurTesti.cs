@@ -58,7 +58,7 @@ namespace ObneRex
             int topHata = 0, topZor = 0;
             float enUzun = 0f;
             int enUzunSev = 0;
-            for (int n = 1; n <= 100; n++)
+            for (int n = 1; n <= GameManager.SON_SEVIYE; n++)
             {
                 GameManager.I.SeviyeBasla(n);
                 yield return new WaitForSeconds(0.25f);
@@ -380,8 +380,7 @@ namespace ObneRex
             // layer 2 is Unity's Ignore Raycast layer.
             int mask = ~(1 << 2); // Ignore Raycast katmani haric
             float cukurBas = float.NaN;   // no gap open; the scan starts at negative z
-            float hiz = kosu;
-            float ziplamaMenzili = hiz * Thava; // oyuncu ziplayip ne kadar gidebiliyor
+            float ziplamaMenzili = kosu * Thava; // oyuncu ziplayip ne kadar gidebiliyor
             var tr = kok.GetComponentsInChildren<Trambolin>();
             // a row every 0.25 m counts as ground if any ray from 4 m down, 6 m long, hits above
             // -1 local. Triggers count as ground.
