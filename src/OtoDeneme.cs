@@ -92,7 +92,7 @@ namespace ObneRex
             Directory.CreateDirectory(klasor);
             // -tps is a bare switch, so it is looked up directly rather than through Arg.
             bool tps = System.Array.IndexOf(System.Environment.GetCommandLineArgs(), "-tps") >= 0;
-            bool eskiFpsO = GameSettings.Aktif.fpsKamera;
+            bool eskiFps = GameSettings.Aktif.fpsKamera;
             if (tps) GameSettings.Aktif.fpsKamera = false;
 
             var inp = PlatformInputManager.I;
@@ -155,7 +155,7 @@ namespace ObneRex
 
             // The previous camera mode is restored before Kaydet so the forced third-person view
             // is not saved.
-            if (tps) { GameSettings.Aktif.fpsKamera = eskiFpsO; GameSettings.Aktif.Kaydet(); }
+            if (tps) { GameSettings.Aktif.fpsKamera = eskiFps; GameSettings.Aktif.Kaydet(); }
             Application.Quit();
         }
 
@@ -922,8 +922,8 @@ namespace ObneRex
                         Vector3 h0 = p.Hiz; h0.y = 0;
                         // The signed angle from facing to motion is reported as 0 when horizontal
                         // speed is 0.5 or below.
-                        float hed = h0.magnitude > 0.5f ? Vector3.SignedAngle(p.Model.forward, h0, Vector3.up) : 0;
-                        File.AppendAllText(log, k + " t=" + (Time.time - kalkZ).ToString("0.00") + " kokYaw=" + p.Model.eulerAngles.y.ToString("0") + " hareket-kok=" + hed.ToString("0") + " kamYaw=" + UnityEngine.Mathf.Repeat(ThirdPersonCamera.I.yaw, 360).ToString("0") + " bomba=" + (BombController.I.Elde ? 1 : 0) + " girdiYon=" + PlatformInputManager.I.Hareket.ToString("0.0") + " " + p.Rig.DbgYon + System.Environment.NewLine);
+                        float hareketAci = h0.magnitude > 0.5f ? Vector3.SignedAngle(p.Model.forward, h0, Vector3.up) : 0;
+                        File.AppendAllText(log, k + " t=" + (Time.time - kalkZ).ToString("0.00") + " kokYaw=" + p.Model.eulerAngles.y.ToString("0") + " hareket-kok=" + hareketAci.ToString("0") + " kamYaw=" + UnityEngine.Mathf.Repeat(ThirdPersonCamera.I.yaw, 360).ToString("0") + " bomba=" + (BombController.I.Elde ? 1 : 0) + " girdiYon=" + PlatformInputManager.I.Hareket.ToString("0.0") + " " + p.Rig.DbgYon + System.Environment.NewLine);
                         // Up to eight shots at 0, 0.5, … 3.5 s after standing. Logging stops 4.5 s
                         // after standing, or 9 s after the gift at the latest.
                         if (Time.time - kalkZ > kare * 0.5f && kare < 8) { yield return Kare(Path.Combine(klasor, k + "_" + kare.ToString("00") + ".png")); kare++; }
