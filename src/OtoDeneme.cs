@@ -554,9 +554,9 @@ namespace ObneRex
             yield return Kare(Path.Combine(klasor, "patlama_sonra.png"));
             yaz("patlama sonra (ayni seviye beklenir)");
             // Level 100 is run to its end for the win case. The log afterwards expects level 1.
-            gm.SeviyeBasla(100);
+            gm.SeviyeBasla(GameManager.SON_SEVIYE);
             yield return new WaitForSeconds(2.5f);
-            yaz("seviye" + 100);
+            yaz("seviye" + GameManager.SON_SEVIYE);
             BombController.I.SureEkle(20f - BombController.I.Kalan);
             p.Isinla(new Vector3(0f, 0.1f, lg.Z0 + lg.Uzunluk - 14f), Quaternion.identity);
             ThirdPersonCamera.I.Hizala(Quaternion.identity);
