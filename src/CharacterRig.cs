@@ -408,7 +408,7 @@ namespace ObneRex
             // Olustur puts on that layer. The ray starts 0.5 m above the hips and reaches 4 m, so
             // floors up to 3.5 m below the hips are found; otherwise the floor is taken as 0.9 m
             // below.
-            if (Physics.Raycast(kalcaD + Vector3.up * 0.5f, Vector3.down, out var zemin, 4f, ~(1 << 2), QueryTriggerInteraction.Ignore))
+            if (Physics.Raycast(kalcaD + Vector3.up * 0.5f, Vector3.down, out var zemin, 4f, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
                 zeminY = zemin.point.y;
             Vector3 bakis = Vector3.ProjectOnPlane(Kafa.position - Kalca.position, Vector3.up);
             // If the head is almost straight above the hips (under 0.1 m sideways), the model's

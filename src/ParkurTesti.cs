@@ -378,7 +378,7 @@ namespace ObneRex
         static void Bosluklar(Transform kok, StringBuilder s, float uzun)
         {
             // layer 2 is Unity's Ignore Raycast layer.
-            int mask = ~(1 << 2); // Ignore Raycast katmani haric
+            int mask = Physics.DefaultRaycastLayers; // Ignore Raycast katmani haric
             float cukurBas = float.NaN;   // no gap open; the scan starts at negative z
             float ziplamaMenzili = kosu * Thava; // oyuncu ziplayip ne kadar gidebiliyor
             var tr = kok.GetComponentsInChildren<Trambolin>();
@@ -437,7 +437,7 @@ namespace ObneRex
         static string AltKatNeden(Transform kok, float z0, float z1) // bosluktan altta gecilebilir mi
         {
             if (!Physics.Raycast(kok.TransformPoint(new Vector3(0, -0.5f, (z0 + z1) / 2f)),
-                Vector3.down, out var h, 4f, ~(1 << 2), QueryTriggerInteraction.Collide))
+                Vector3.down, out var h, 4f, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Collide))
                 return "altta zemin yok, dusen geri cikamaz";
             // the ray starts at -0.5 and is 4 m long, so a hit lower than -3.2 means a drop of
             // almost 3 m.
@@ -459,7 +459,7 @@ namespace ObneRex
 
         static void Duvarlar(Transform kok, StringBuilder s, float uzun)
         {
-            int mask = ~(1 << 2);
+            int mask = Physics.DefaultRaycastLayers;
             for (float z = -5f; z <= uzun - 7f; z += 0.25f)
             {
                 // half extents. The full lane width is covered between 0.15 m and 1.75 m above the
@@ -502,7 +502,7 @@ namespace ObneRex
                 // the ray starts just under the bar, 0.6 m before it. If it misses, the floor is
                 // taken as 0.
                 if (Physics.Raycast(kok.TransformPoint(new Vector3(-2f, alt - 0.05f, t.localPosition.z - 0.6f)),
-                    Vector3.down, out var h, 4f, ~(1 << 2), QueryTriggerInteraction.Collide))
+                    Vector3.down, out var h, 4f, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Collide))
                     zeminY = Yerel(kok, h.point).y;
                 float bosluk = alt - zeminY;
                 s.Append(" cubuk alti " + bosluk.ToString("0.00") + "m");

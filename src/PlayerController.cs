@@ -222,7 +222,7 @@ namespace ObneRex
             // Grounded only when rising slower than 4 m/s, so the jump's 8.8 m/s is not snapped
             // back to ground on the next step. Normals with y at or below 0.55 count as wall, not
             // floor. The mask skips layer 2, where the player sits.
-            Yerde = rb.linearVelocity.y < 4f && Physics.SphereCast(zBaslangic, r, Vector3.down, out zemin, 0.3f, ~(1 << 2), QueryTriggerInteraction.Ignore) && zemin.normal.y > 0.55f;
+            Yerde = rb.linearVelocity.y < 4f && Physics.SphereCast(zBaslangic, r, Vector3.down, out zemin, 0.3f, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore) && zemin.normal.y > 0.55f;
             zeminHizi = Vector3.zero;
             if (Yerde)
             {
@@ -251,7 +251,7 @@ namespace ObneRex
         void KaymaBitir()
         {
             // ustte engel varsa ayaga kalkma, biraz daha kay
-            if (Physics.SphereCast(transform.position + Vector3.up * 0.5f, 0.3f, Vector3.up, out _, 1f, ~(1 << 2), QueryTriggerInteraction.Ignore))
+            if (Physics.SphereCast(transform.position + Vector3.up * 0.5f, 0.3f, Vector3.up, out _, 1f, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
             { kayma = 0.15f; return; }
             kayma = 0f;
             kapsul.height = kapsulBoy; kapsul.center = new Vector3(0, kapsulBoy / 2f, 0);

@@ -193,7 +193,7 @@ namespace ObneRex
                     Vector3 y = Quaternion.Euler(a, yaw + dy, 0f) * Vector3.back;
                     // Layer 2 is excluded. Hits back off 0.1 and never bring the camera closer
                     // than 0.8.
-                    float d = Physics.SphereCast(hedefYumusak, 0.3f, y, out RaycastHit rh, hedefMesafe, ~(1 << 2), QueryTriggerInteraction.Ignore)
+                    float d = Physics.SphereCast(hedefYumusak, 0.3f, y, out RaycastHit rh, hedefMesafe, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore)
                         ? Mathf.Max(0.8f, rh.distance - 0.1f) : hedefMesafe;
                     // Capping at 85% of the distance makes nearly open views tie, so the penalties
                     // pick the smallest offset.
@@ -209,7 +209,7 @@ namespace ObneRex
             Vector3 yon = rot * Vector3.back;
             // The offsets are eased, so the actual direction is cast again to keep the camera out
             // of walls.
-            if (Physics.SphereCast(hedefYumusak, 0.3f, yon, out RaycastHit isabet, hedefMesafe, ~(1 << 2), QueryTriggerInteraction.Ignore))
+            if (Physics.SphereCast(hedefYumusak, 0.3f, yon, out RaycastHit isabet, hedefMesafe, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
                 tam = Mathf.Min(tam, Mathf.Max(0.8f, isabet.distance - 0.1f));
             // Mesafe kısalırken anında (duvara girmesin), uzarken yumuşak değişir.
             mesafeAnlik = tam < mesafeAnlik ? tam : Mathf.Lerp(mesafeAnlik, tam, 1f - Mathf.Exp(-5f * dt));
