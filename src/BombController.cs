@@ -27,7 +27,7 @@ namespace ObneRex
         float disariT;
 
         // --- Saat ekranı: 4 hane × 7 segment (LCD) ---
-        Renderer[] seg;            // 4×7 emekli malzeme atanan render'lar
+        Renderer[] seg;            // 4×7 ışıklı malzeme atanan render'lar
         Material segYanik, segSonuk, ekranMat, ledMat; // yanık/sönük + siyah cam + LED
         Renderer iki1, iki2, ledR; // ara iki noktası + zamanlama LED'i
         float ledT;
@@ -107,7 +107,7 @@ namespace ObneRex
             foreach (Vector3 v in new[] { new Vector3(-.155f, .11f, -.085f), new Vector3(.155f, .11f, -.085f),
                      new Vector3(-.155f, .11f, .085f), new Vector3(.155f, .11f, .085f) })
                 Malzeme.Sekil(PrimitiveType.Cylinder, "Vida", gorunus, v, new Vector3(.014f,.002f,.014f), vidaMat, false);
-            // Saat ekranı: daha küçük, emekli malzemeye dayalı 7-segment LCD
+            // Saat ekranı: daha küçük, ışıklı malzemeye dayalı 7-segment LCD
             ekranMat = new Material(Malzeme.Al("C4Ekran", new Color(0.03f, 0.005f, 0.005f), 0.9f));
             ekranMat.EnableKeyword("_EMISSION");
             ekranMat.SetColor("_EmissionColor", new Color(0.05f, 0f, 0f));
