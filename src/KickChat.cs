@@ -434,12 +434,12 @@ namespace ObneRex
         // Kalkan halkası — 3 açılı ışıklı çember
         Transform KalkanKur()
         {
-            Transform ozu = new GameObject("KalkanHalkasi").transform;
+            Transform kok = new GameObject("KalkanHalkasi").transform;
             Material parilti = Malzeme.Isikli("Kalkan", new Color(0.4f, 0.85f, 1f), new Color(0.3f, 0.75f, 1f) * 2.2f);
             for (int k = 0; k < 3; k++)
             {
                 Transform halka = new GameObject("Halka").transform;
-                halka.SetParent(ozu, false);
+                halka.SetParent(kok, false);
                 // The three rings tilt by 70°, 15° and -40° and turn 0°, 60° and 120° so they
                 // cross like a globe.
                 halka.localRotation = Quaternion.Euler(70 - k * 55, k * 60, 0f);
@@ -451,7 +451,7 @@ namespace ObneRex
                         Vector3.one * 0.025f, parilti, false).GetComponent<Renderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
                 }
             }
-            return ozu;
+            return kok;
         }
     }
 }
