@@ -88,7 +88,7 @@ namespace ObneRex
             Baslangic = kurulu[n].Find("Baslangic");
             if (GameManager.I) GameManager.I.baslangic = Baslangic;
             if (Stadyum.I)
-                Stadyum.I.Uzunluk((Ofset(GameManager.SON_SEVIYE) + hedef - 6f));
+                Stadyum.I.Uzunluk(Ofset(GameManager.SON_SEVIYE) + hedef - 6f);
         }
 
         public Transform Baslangic { get; private set; }

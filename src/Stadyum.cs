@@ -79,7 +79,7 @@ namespace ObneRex
                     m.SetTextureScale("_BaseMap", new Vector2(1f / SUTUN, 1f / SATIR));
                     // Rows count from the top of the texture: s = 0 gives offset y 0.875, and s =
                     // 7 gives 0.
-                    m.SetTextureOffset("_BaseMap", new Vector2((float)(k) / SUTUN, 1f - (float)(s + 1) / SATIR));
+                    m.SetTextureOffset("_BaseMap", new Vector2((float)k / SUTUN, 1f - (float)(s + 1) / SATIR));
                     m.SetColor("_BaseColor", new Color(0.86f, 0.86f, 0.88f));
                     // The index s * SUTUN + k must match the key built in KalabalikCiz.
                     kartMat[s * SUTUN + k] = m;
